@@ -1,0 +1,217 @@
+namespace Book.Admin
+{
+    using Book;
+    using global::Book.BLL;
+    using System;
+    using System.Data;
+    using System.Web.UI;
+    using System.Web.UI.HtmlControls;
+    using System.Web.UI.WebControls;
+
+    public class Editroom : Page
+    {
+        public string numhead = "";
+        protected Button btnAdd;
+        protected CheckBox cb_haspc;
+        protected CheckBox cb_hasprojector;
+        protected CheckBox cb_hastc;
+        protected CheckBox cb_hasvtc;
+        protected CheckBox cb_prev1;
+        protected CheckBox cb_prev2;
+        protected CheckBoxList cbl_role;
+        protected DropDownList ddl_cattype;
+        public string prev1 = "";
+        public string prev2 = "";
+        public string pchead = "";
+        public string projectorhead = "";
+        protected GridView GridView1;
+        protected GridView GridView2;
+        protected GridView GridView3;
+        protected Label lbl_num;
+        protected RequiredFieldValidator RequiredFieldValidator1;
+        protected SqlDataSource SqlDataSource1;
+        protected SqlDataSource SqlDataSource2;
+        protected SqlDataSource SqlDataSource3;
+        public string tchead = "";
+        protected TextBox txt_catname;
+        protected TextBox txt_domain;
+        protected TextBox txt_num;
+        protected TextBox txt_orderid;
+        protected TextBox txt_passworrd;
+        protected TextBox txt_url;
+        protected TextBox txt_username;
+        protected HtmlTableRow tr_pro;
+        public string vtchead = "";
+
+        protected void Add_Click(object sender, EventArgs e)
+        {
+            string catname = this.txt_catname.Text;
+            string orderid = this.txt_orderid.Text;
+            string selectedValue = this.ddl_cattype.SelectedItem.Value;
+            string username = this.txt_username.Text;
+            string password = this.txt_passworrd.Text;
+            string domain = this.txt_domain.Text;
+            string url = this.txt_url.Text;
+            if (!url.EndsWith("/"))
+            {
+                url = url + "/";
+            }
+            if (string.IsNullOrEmpty(orderid))
+            {
+                orderid = "0";
+            }
+            string checkBoxList = Helper.GetCheckBoxList(this.cbl_role);
+            if (this.ddl_cattype.SelectedItem.Value == "room")
+            {
+                CategoryHelper.InsertCategory(catname, orderid, checkBoxList, selectedValue, this.cb_hasprojector.Checked ? "1" : "0", this.cb_haspc.Checked ? "1" : "0", this.cb_hastc.Checked ? "1" : "0", this.cb_hasvtc.Checked ? "1" : "0", (this.txt_num.Text == "") ? 0 : int.Parse(this.txt_num.Text), this.cb_prev1.Checked ? "1" : "0", this.cb_prev2.Checked ? "1" : "0", username, password, domain, url);
+            }
+            else
+            {
+                CategoryHelper.InsertCategory(catname, orderid, checkBoxList, selectedValue, username, password, domain, url);
+            }
+            Helper.Result(this, "添加成功", "editroom.aspx");
+        }
+
+        public void BindCheckbox(CheckBoxList cbl)
+        {
+            DataTable dt = new DataTable();
+            if (base.Session["currentalrow"] != null)
+            {
+                dt = UsersHelper.GetAllRoles();
+            }
+            else
+            {
+                dt = (DataTable) (base.Session["currentalrow"] = UsersHelper.GetAllRoles());
+            }
+            cbl.DataSource = dt;
+            cbl.DataTextField = "rolename";
+            cbl.DataValueField = "rolename";
+            cbl.DataBind();
+        }
+
+        protected void ddl_cattype_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            this.InitProp();
+        }
+
+        protected void GridView1_RowDataBound(object sender, GridViewRowEventArgs e)
+        {
+            if ((e.Row.RowState & DataControlRowState.Edit) != 0)
+            {
+                CheckBoxList control = e.Row.FindControl("checkboxlists") as CheckBoxList;
+                CheckBox box = e.Row.FindControl("gv_cb_hasprojector") as CheckBox;
+                CheckBox box2 = e.Row.FindControl("gv_cb_haspc") as CheckBox;
+                CheckBox box3 = e.Row.FindControl("gv_cb_hastc") as CheckBox;
+                CheckBox box4 = e.Row.FindControl("gv_cb_hasvtc") as CheckBox;
+                CheckBox box5 = e.Row.FindControl("gv_cb_prev1") as CheckBox;
+                CheckBox box6 = e.Row.FindControl("gv_cb_prev2") as CheckBox;
+                DataRowView dataItem = e.Row.DataItem as DataRowView;
+                this.BindCheckbox(control);
+                string checkBoxListValues = dataItem["allowroles"].ToString();
+                Helper.RestoreCheckBoxList(checkBoxListValues, control);
+                box.Checked = (dataItem["hasprojector"].ToString() == "1") ? true : false;
+                box2.Checked = (dataItem["haspc"].ToString() == "1") ? true : false;
+                box3.Checked = (dataItem["hastc"].ToString() == "1") ? true : false;
+                box4.Checked = (dataItem["hasvtc"].ToString() == "1") ? true : false;
+                box5.Checked = (dataItem["prev1"].ToString() == "1") ? true : false;
+                box6.Checked = (dataItem["prev2"].ToString() == "1") ? true : false;
+            }
+        }
+
+        protected void GridView1_RowUpdating(object sender, GridViewUpdateEventArgs e)
+        {
+            GridViewRow row = this.GridView1.Rows[e.RowIndex];
+            CheckBoxList control = row.FindControl("checkboxlists") as CheckBoxList;
+            CheckBox box = row.FindControl("gv_cb_hasprojector") as CheckBox;
+            CheckBox box2 = row.FindControl("gv_cb_haspc") as CheckBox;
+            CheckBox box3 = row.FindControl("gv_cb_hastc") as CheckBox;
+            CheckBox box4 = row.FindControl("gv_cb_hasvtc") as CheckBox;
+            TextBox box5 = row.FindControl("gv_txt_num") as TextBox;
+            CheckBox box6 = row.FindControl("gv_cb_prev1") as CheckBox;
+            CheckBox box7 = row.FindControl("gv_cb_prev2") as CheckBox;
+            string checkBoxList = Helper.GetCheckBoxList(control);
+            this.SqlDataSource1.UpdateParameters["allowroles"].DefaultValue = checkBoxList;
+            this.SqlDataSource1.UpdateParameters["hasprojector"].DefaultValue = box.Checked ? "1" : "0";
+            this.SqlDataSource1.UpdateParameters["haspc"].DefaultValue = box2.Checked ? "1" : "0";
+            this.SqlDataSource1.UpdateParameters["hastc"].DefaultValue = box3.Checked ? "1" : "0";
+            this.SqlDataSource1.UpdateParameters["hasvtc"].DefaultValue = box4.Checked ? "1" : "0";
+            this.SqlDataSource1.UpdateParameters["num"].DefaultValue = box5.Text;
+            this.SqlDataSource1.UpdateParameters["prev1"].DefaultValue = box6.Checked ? "1" : "0";
+            this.SqlDataSource1.UpdateParameters["prev2"].DefaultValue = box7.Checked ? "1" : "0";
+        }
+
+        protected void GridView2_RowDataBound(object sender, GridViewRowEventArgs e)
+        {
+            this.RowBind(this.GridView2, this.SqlDataSource2, e);
+        }
+
+        protected void GridView2_RowUpdating(object sender, GridViewUpdateEventArgs e)
+        {
+            this.Update(this.GridView2, this.SqlDataSource2, e);
+        }
+
+        protected void GridView3_RowDataBound(object sender, GridViewRowEventArgs e)
+        {
+            this.RowBind(this.GridView3, this.SqlDataSource3, e);
+        }
+
+        protected void GridView3_RowUpdating(object sender, GridViewUpdateEventArgs e)
+        {
+            this.Update(this.GridView3, this.SqlDataSource3, e);
+        }
+
+        public void InitProp()
+        {
+            if (this.ddl_cattype.SelectedItem.Value == "room")
+            {
+                this.tr_pro.Visible = true;
+            }
+            else
+            {
+                this.tr_pro.Visible = false;
+            }
+        }
+
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            DataTable table = Helper.ReadConfigXml("~/app_data/RoomProperty.xml");
+            this.projectorhead = Helper.ReadConfigValue(table, "hasproject").ToString();
+            this.pchead = Helper.ReadConfigValue(table, "haspc").ToString();
+            this.tchead = Helper.ReadConfigValue(table, "hastc").ToString();
+            this.vtchead = Helper.ReadConfigValue(table, "hasvtc").ToString();
+            this.numhead = Helper.ReadConfigValue(table, "num").ToString();
+            this.prev1 = Helper.ReadConfigValue(table, "prev1").ToString();
+            this.prev2 = Helper.ReadConfigValue(table, "prev2").ToString();
+            if (!base.Page.IsPostBack)
+            {
+                this.BindCheckbox(this.cbl_role);
+                this.cb_hasprojector.Text = this.projectorhead;
+                this.cb_haspc.Text = this.pchead;
+                this.cb_hastc.Text = this.tchead;
+                this.cb_hasvtc.Text = this.vtchead;
+                this.lbl_num.Text = this.numhead;
+                this.cb_prev1.Text = this.prev1;
+                this.cb_prev2.Text = this.prev2;
+                this.InitProp();
+            }
+        }
+
+        public void RowBind(GridView gv, SqlDataSource sds, GridViewRowEventArgs e)
+        {
+            if ((e.Row.RowState & DataControlRowState.Edit) != 0)
+            {
+                CheckBoxList control = e.Row.FindControl("checkboxlists") as CheckBoxList;
+                this.BindCheckbox(control);
+                DataRowView dataItem = e.Row.DataItem as DataRowView;
+                string checkBoxListValues = dataItem["allowroles"].ToString();
+                Helper.RestoreCheckBoxList(checkBoxListValues, control);
+            }
+        }
+
+        public void Update(GridView gv, SqlDataSource sds, GridViewUpdateEventArgs e)
+        {
+            string checkBoxList = Helper.GetCheckBoxList((CheckBoxList) gv.Rows[e.RowIndex].FindControl("checkboxlists"));
+            sds.UpdateParameters["allowroles"].DefaultValue = checkBoxList;
+        }
+    }
+}

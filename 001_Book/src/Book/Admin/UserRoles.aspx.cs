@@ -1,0 +1,25 @@
+using System;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using System.Web.UI.HtmlControls;
+using DotLite.Model;
+using System.Data.SqlClient;
+using DotLite.Common;
+using Lib.Security;
+using System.Web.Script.Serialization;
+
+namespace Book.Admin
+{
+    public class UserRoles : System.Web.UI.Page
+    {
+        protected System.Web.UI.HtmlControls.HtmlForm form1;
+
+        protected void Page_Load(object sender, EventArgs e)
+        {
+          
+        }
+    }
+}   

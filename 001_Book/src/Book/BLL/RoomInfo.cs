@@ -1,0 +1,9 @@
+namespace Book.BLL
+{
+    public class RoomInfo
+    {
+        public string roomid;
+        public string roomname;
+        public int count;
+    }
+}

@@ -1,0 +1,38 @@
+using System;
+using System.Data.SqlClient;
+using DotnetControl;
+using DNHelper;
+namespace Book.Book
+{
+    public partial class InitAdminRole : System.Web.UI.Page
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+
+        }
+
+        //init admin
+        protected void Button1_Click(object sender, EventArgs e)
+        {
+            SqlParameter[] parameters = {
+		 new SqlParameter("@username",TextBox1.Text)
+             };
+            string sql = @"
+if(not exists(select * from users_users where username=@username))
+begin
+ insert into users_users(username)values(@username)
+end
+
+declare @uid int 
+select @uid=uid from users_users where username=@username
+
+if(not exists(select * from users_usersinroles where  uid=@uid and rolename='administrators'))
+begin
+insert into users_usersinroles(uid,rolename)values(@uid,'administrators')
+end
+";
+            DBHelper.Instance.ExeNonquery(sql, parameters);
+            Helper.Result(this, "设置成功");
+        }
+    }
+}

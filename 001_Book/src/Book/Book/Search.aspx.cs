@@ -1,0 +1,122 @@
+namespace Book.Book
+{
+    using Book;
+    using global::Book.BLL;
+    using System;
+    using System.Data;
+    using System.Web.UI;
+    using System.Web.UI.HtmlControls;
+    using System.Web.UI.WebControls;
+
+    public class Search : Page
+    {
+        protected Button Button3;
+        protected CheckBoxList cbl_place;
+        protected ListView ListView1;
+        protected DataPager Pager;
+        protected TextBox txt_id;
+        protected HtmlInputText txt_enddate;
+        protected HtmlInputText txt_startdate;
+        protected TextBox username;
+
+        protected void Bind()
+        {
+            string id = this.txt_id.Text.Trim();
+            string user = this.username.Text.Trim();
+            string places = "";
+            if (this.cbl_place.SelectedItem != null)
+            {
+                foreach (ListItem item in this.cbl_place.Items)
+                {
+                    if (item.Selected)
+                    {
+                        places = places + int.Parse(item.Value) + ",";
+                    }
+                }
+                if (places.EndsWith(","))
+                {
+                    places = places.Substring(0, places.Length - 1);
+                }
+            }
+            string str = "SELECT * FROM book_booklist where 1=1    ";
+            if (string.IsNullOrEmpty(id))
+            {
+                str = str + " ";
+            }
+            else
+            {
+                str = str + " and id=" + int.Parse(id);
+            }
+            if (string.IsNullOrEmpty(user))
+            {
+                str = str + " ";
+            }
+            else
+            {
+                str = str + " and username like '%" + user.Replace("'", "''") + "%'";
+            }
+            if (string.IsNullOrEmpty(places))
+            {
+                str = str + " ";
+            }
+            else
+            {
+                str = str + " and roomid in (" + places + ") ";
+            }
+            if (string.IsNullOrEmpty(this.txt_startdate.Value))
+            {
+                str = str + " ";
+            }
+            else
+            {
+                str = str + " and  begintime>='" + DateTime.Parse(this.txt_startdate.Value).ToString("yyyy-MM-dd HH:mm:ss") + "'";
+            }
+            if (string.IsNullOrEmpty(this.txt_enddate.Value))
+            {
+                str = str + " ";
+            }
+            else
+            {
+                str = str + " and  endtime< '" + DateTime.Parse(this.txt_enddate.Value).AddDays(1.0).ToString("yyyy-MM-dd HH:mm:ss") + "'";
+            }
+            str = str + " order by id desc ";
+            DataSet set = DBHelper.Instance.ExeDataSet(str);
+            this.ListView1.DataSource = set;
+            this.ListView1.DataBind();
+        }
+
+        public void Button3_Click(object sender, EventArgs e)
+        {
+        }
+
+        protected void ListView1_ItemDataBound(object sender, ListViewItemEventArgs e)
+        {
+            if (e.Item.ItemType == ListViewItemType.DataItem)
+            {
+                DataRowView dataItem = (DataRowView) ((ListViewDataItem) e.Item).DataItem;
+                Label label = e.Item.FindControl("lbl_process") as Label;
+                string text1 = dataItem.Row["process"].ToString();
+                label.Text = BookHelper.FormatEnum(EnumHelper.GetEnumbyNumber<BookProcess>(text1).ToString());
+            }
+        }
+
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            if (!base.Page.IsPostBack)
+            {
+                this.cbl_place.DataSource = CategoryHelper.GetCategoryBycattype("room");
+                this.cbl_place.DataTextField = "catname";
+                this.cbl_place.DataValueField = "id";
+                this.cbl_place.DataBind();
+            }
+        }
+
+        protected void Page_PreRender(object sender, EventArgs e)
+        {
+            if (base.Page.IsPostBack)
+            {
+                this.Bind();
+            }
+        }
+    }
+}
