@@ -2,6 +2,7 @@ namespace Book
 {
     using System;
     using System.Web.UI;
+    using global::Book.BLL;
     using System.Web.UI.HtmlControls;
 
     public class Logout : Page

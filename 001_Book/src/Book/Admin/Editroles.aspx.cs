@@ -4,6 +4,7 @@ namespace Book.Admin
     using System.Data;
     using System.Web.UI;
     using System.Web.UI.WebControls;
+    using global::Book.BLL;
 
     /// <summary>
     /// 用户角色管理

@@ -1,6 +1,6 @@
 namespace Book.Book
 {
-    using Book;
+    using global::Book;
     using System;
     using System.Web.UI;
     using System.Web.UI.HtmlControls;

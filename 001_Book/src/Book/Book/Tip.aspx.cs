@@ -1,6 +1,6 @@
 namespace Book.Book
 {
-    using Book;
+    using global::Book;
     using global::Book.BLL;
     using System;
     using System.Data;

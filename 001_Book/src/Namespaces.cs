@@ -1,0 +1,7 @@
+// Namespaces that some pages import but from which they use nothing.
+namespace DotnetControl { }
+namespace DotLite.Common { }
+namespace DotLite.Model { }
+namespace DNHelper { }
+namespace Lib.Security { }
+namespace System.Web.UI.WebControls.DataVisualization.Charting { }

@@ -1,0 +1,56 @@
+using System;
+using System.Data;
+using System.Data.SqlClient;
+using System.Xml;
+using Sylarex.GalvatraDAL;
+
+namespace Sylarex.Book
+{
+    public class MOService
+    {
+        /// <summary>
+        /// Copies the calendar of every place with a calendar url into book_cache, replacing that
+        /// place's earlier rows. The calendars are read from two days before now on.
+        /// </summary>
+        public static void WriteCalendarToDb()
+        {
+            DataTable places = DBHelper.Instance.ExeDataSet(" select * from book_categories where url<>'' ").Tables[0];
+            foreach (DataRow place in places.Rows)
+            {
+                string url = place["url"].ToString();
+                WebDavSession session = WebDavSession.GetSession(OLUser.GetUser(place["username"].ToString(), place["password"].ToString(), place["domain"].ToString()), url);
+                XmlDocument result = new WebExchange(session).SearchItems("<?xml version=\"1.0\"?><D:searchrequest xmlns:D=\"DAV:\"><D:sql>"
+                    + " SELECT \"DAV:href\",\"urn:schemas:calendar:dtstart\",\"urn:schemas:calendar:dtend\",\"urn:schemas:calendar:location\",\"urn:schemas:httpmail:subject\""
+                    + " FROM \"" + url + "\" WHERE \"urn:schemas:calendar:dtstart\" >= '" + DateTime.Now.AddDays(-2).ToString("yyyy/MM/dd HH:mm:ss") + "' </D:sql></D:searchrequest>");
+                XmlNamespaceManager ns = new XmlNamespaceManager(result.NameTable);
+                ns.AddNamespace("a", "DAV:");
+                ns.AddNamespace("c", "urn:schemas:calendar:");
+                ns.AddNamespace("m", "urn:schemas:httpmail:");
+                SqlParameter[] roomid = { new SqlParameter("@roomid", place["id"]) };
+                DBHelper.Instance.ExeNonquery(" delete from book_cache where roomid=@roomid ", roomid);
+                foreach (XmlNode prop in result.SelectNodes("//a:multistatus/a:response/a:propstat/a:prop", ns))
+                {
+                    XmlNode end = prop.SelectSingleNode("c:dtend", ns);
+                    if (end == null)
+                    {
+                        continue;
+                    }
+                    SqlParameter[] item = {
+                        new SqlParameter("@roomid", place["id"]),
+                        new SqlParameter("@subject", Text(prop, "m:subject", ns)),
+                        new SqlParameter("@location", Text(prop, "c:location", ns)),
+                        new SqlParameter("@begintime", Convert.ToDateTime(Text(prop, "c:dtstart", ns))),
+                        new SqlParameter("@endtime", Convert.ToDateTime(end.InnerText)),
+                        new SqlParameter("@href", Text(prop, "a:href", ns)) };
+                    DBHelper.Instance.ExeNonquery(" insert into book_cache(roomid,subject,location,begintime,endtime,href) values(@roomid,@subject,@location,@begintime,@endtime,@href) ", item);
+                }
+            }
+        }
+
+        private static string Text(XmlNode prop, string name, XmlNamespaceManager ns)
+        {
+            XmlNode node = prop.SelectSingleNode(name, ns);
+            return node == null ? "" : node.InnerText;
+        }
+    }
+}
