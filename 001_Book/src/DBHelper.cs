@@ -9,9 +9,21 @@ public class DBHelper
 {
     public static readonly DBHelper Instance = new DBHelper();
 
+    private static string connectionString;
+
+    /// <summary>
+    /// Read once from the configuration.
+    /// </summary>
     public static string ConnectionString
     {
-        get { return ConfigurationManager.ConnectionStrings["connectionstring"].ConnectionString; }
+        get
+        {
+            if (connectionString == null)
+            {
+                connectionString = ConfigurationManager.ConnectionStrings["connectionstring"].ConnectionString;
+            }
+            return connectionString;
+        }
     }
 
     private static SqlCommand CreateCommand(string sql, SqlParameter[] parameters)

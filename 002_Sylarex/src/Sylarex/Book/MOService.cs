@@ -9,12 +9,12 @@ namespace Sylarex.Book
     public class MOService
     {
         /// <summary>
-        /// Copies the calendar of every place with a calendar url into book_cache, replacing that
+        /// Copies the calendar of every place with a calendar (http) url into book_cache, replacing that
         /// place's earlier rows. The calendars are read from two days before now on.
         /// </summary>
         public static void WriteCalendarToDb()
         {
-            DataTable places = DBHelper.Instance.ExeDataSet(" select * from book_categories where url<>'' ").Tables[0];
+            DataTable places = DBHelper.Instance.ExeDataSet(" select * from book_categories where url like 'http%' ").Tables[0];
             foreach (DataRow place in places.Rows)
             {
                 string url = place["url"].ToString();
