@@ -102,6 +102,9 @@ public class BookingTests
         Site sb = SignIn(b);
         sb.Get("Book/Editbook.aspx?id=" + id);
         Assert.EndsWith("/Book/deny.aspx", sb.Url);
+        Site sa = SignIn(User(true));
+        sa.Get("Book/Editbook.aspx?id=" + id);
+        Assert.Contains("value=\"联系人" + a.Item2 + "\"", sa.Html);
 
         Site s = SignIn(a);
         s.Get("Book/Editbook.aspx?id=" + id);
@@ -239,7 +242,6 @@ public class BookingTests
         s.Get("Book/FreeSearch.aspx");
         string d = D.ToString("yyyy-MM-dd");
         s.Post("txt_startdate=" + d, "ddl_starttime=09:00", "ddl_endtime=10:00", Box(s, busy), Box(s, free), "Button3=x");
-        System.IO.File.WriteAllText("/tmp/booking/fs.html", s.Html);
         Assert.Equal(2, Regex.Matches(s.Html, "<font color").Count);
         Assert.Matches("<td>[^<]*</td><td><font color=red>使用中Busy</font>", s.Html);
         Assert.Contains("<a href=addbook.aspx?date=" + d + "&from=09%3a00&to=10%3a00&roomid=" + free + ">快速预定</a>", s.Html);

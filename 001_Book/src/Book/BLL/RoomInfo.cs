@@ -2,8 +2,8 @@ namespace Book.BLL
 {
     public class RoomInfo
     {
-        public string roomid;
-        public string roomname;
-        public int count;
+        public string roomid { get; set; }
+        public string roomname { get; set; }
+        public int count { get; set; }
     }
 }

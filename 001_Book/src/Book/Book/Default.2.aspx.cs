@@ -332,13 +332,6 @@ namespace Book.Book
                 other2 = Helper.GetCheckBoxList(cb_other2);
 
                 id = int.Parse(Request.QueryString["id"]);
-                BLL.Booklisthelper.UpdateBooklist(id, System.DateTime.Parse(this.txt_startdate.Text).ToString("yyyy-MM-dd"), day, end, this.txt_contactname.Text, this.txt_contactdept.Text, this.txt_contacttel.Text, this.txt_contactemail.Text, this.txt_numbers.Text, this.txt_intro.Text, 
-                    roomname,roomvalue , 
-                    pcname,
-                    pcvalue,
-                    projname,
-                    projvalue,
-                    other1, other2, CC.Text, this.txt_specialrequire.Text, enProcessType, txt_welcomemessage.Text, ddl_fontsize.SelectedItem.Value, ddl_fontfamily.SelectedValue,ddl_fontcolor.SelectedItem.Value, txt_logo.Text);
                 try
                 {
                     MOService.DeleteCalendar(id);
@@ -346,6 +339,13 @@ namespace Book.Book
                 catch
                 {
                 }
+                BLL.Booklisthelper.UpdateBooklist(id, System.DateTime.Parse(this.txt_startdate.Text).ToString("yyyy-MM-dd"), day, end, this.txt_contactname.Text, this.txt_contactdept.Text, this.txt_contacttel.Text, this.txt_contactemail.Text, this.txt_numbers.Text, this.txt_intro.Text, 
+                    roomname,roomvalue , 
+                    pcname,
+                    pcvalue,
+                    projname,
+                    projvalue,
+                    other1, other2, CC.Text, this.txt_specialrequire.Text, enProcessType, txt_welcomemessage.Text, ddl_fontsize.SelectedItem.Value, ddl_fontfamily.SelectedValue,ddl_fontcolor.SelectedItem.Value, txt_logo.Text);
            
                     string subject = txt_contactdept.Text + "  (共" + txt_numbers.Text + "人) " + txt_contactname.Text + "(" + txt_contacttel.Text + ")" + " 预定了ID为" + id + "的会议室";
                     string startdate2 = BookHelper.FormatDate(startdate);
