@@ -88,7 +88,7 @@ namespace Book.Book
             }
             else
             {
-                rows = table.Select(String.Format("NOT (([endtime] <= '{0:s}') OR ([begintime] >= '{1:s}')) and name like '%{2}%'", start, end, filter.Replace("'", "''")));
+                rows = table.Select(String.Format("NOT (([endtime] <= '{0:s}') OR ([begintime] >= '{1:s}')) and title like '%{2}%'", start, end, filter.Replace("'", "''")));
             }
 
             DataTable dt = table.Clone();

@@ -47,6 +47,7 @@ namespace Book.Book
                 // Every room is read starting one day before now. Merge appends all rooms into one
                 // table.
                 DataTable dttmp = MOService.GetOutlookCalendar(int.Parse(dr["id"].ToString()), DateTime.Now.AddDays(-1), "room");
+                dttmp.PrimaryKey = null; // every room numbers its rows from 1: append instead of merging on id
                 table.Merge(dttmp);
             }
 
