@@ -51,13 +51,13 @@ public class Site
             form[FullName(f.Substring(0, eq))] = f.Substring(eq + 1);
         }
         Match action = Regex.Match(Html, "<form[^>]*action=\"([^\"]*)\"");
-        string url = action.Success ? new Uri(new Uri(Url), HttpUtility.HtmlDecode(action.Groups[1].Value)).ToString() : Url;
+        string url = action.Success ? new Uri(new Uri(Url), WebUtility.HtmlDecode(action.Groups[1].Value)).ToString() : Url;
         if (fileId == null)
         {
             StringBuilder sb = new StringBuilder();
             foreach (KeyValuePair<string, string> kv in form)
             {
-                sb.Append(HttpUtility.UrlEncode(kv.Key)).Append('=').Append(HttpUtility.UrlEncode(kv.Value)).Append('&');
+                sb.Append(WebUtility.UrlEncode(kv.Key)).Append('=').Append(WebUtility.UrlEncode(kv.Value)).Append('&');
             }
             return Send(url, Encoding.UTF8.GetBytes(sb.ToString()), "application/x-www-form-urlencoded");
         }
@@ -92,7 +92,7 @@ public class Site
     {
         foreach (Match m in Regex.Matches(Html, "name=\"([^\"]+)\""))
         {
-            string name = HttpUtility.HtmlDecode(m.Groups[1].Value);
+            string name = WebUtility.HtmlDecode(m.Groups[1].Value);
             if (name == id || name.EndsWith("$" + id))
             {
                 return name;
@@ -126,7 +126,7 @@ public class Site
         }
         foreach (Match m in Regex.Matches(Html, "<textarea[^>]*>(.*?)</textarea>", RegexOptions.Singleline | RegexOptions.IgnoreCase))
         {
-            form[Attr(m.Value, "name")] = HttpUtility.HtmlDecode(m.Groups[1].Value).TrimStart('\n');
+            form[Attr(m.Value, "name")] = WebUtility.HtmlDecode(m.Groups[1].Value).TrimStart('\n');
         }
         return form;
     }
@@ -134,7 +134,7 @@ public class Site
     private static string Attr(string tag, string name)
     {
         Match m = Regex.Match(tag, "\\s" + name + "=\"([^\"]*)\"", RegexOptions.IgnoreCase);
-        return m.Success ? HttpUtility.HtmlDecode(m.Groups[1].Value) : null;
+        return m.Success ? WebUtility.HtmlDecode(m.Groups[1].Value) : null;
     }
 
     private string Send(string url, byte[] body, string contentType)
