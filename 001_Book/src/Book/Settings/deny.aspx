@@ -1,0 +1,2 @@
+<%@ Page Language="C#" Inherits="Book.Admin.deny" %>
+<% Response.Redirect("~/Admin/deny.aspx"); %>
