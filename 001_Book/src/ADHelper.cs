@@ -20,20 +20,30 @@ public class ADHelper
     public static List<ADUserInfo> SearchAdUsers(string key)
     {
         DataTable dt = Helper.ReadConfigXml(BookConst.Adpath);
-        DirectoryEntry root = new DirectoryEntry(Helper.ReadConfigValue(dt, "path").ToString(),
-            Helper.ReadConfigValue(dt, "username").ToString(), Helper.ReadConfigValue(dt, "password").ToString());
         string k = (key ?? "").Replace("\\", "\\5c").Replace("*", "\\2a").Replace("(", "\\28").Replace(")", "\\29");
-        DirectorySearcher searcher = new DirectorySearcher(root, "(&(objectClass=person)(|(cn=*" + k + "*)(displayName=*" + k + "*)(mail=*" + k + "*)))");
-        searcher.PropertiesToLoad.Add("displayName");
-        searcher.PropertiesToLoad.Add("mail");
+        k = k == "" ? "*" : "*" + k + "*";
         List<ADUserInfo> users = new List<ADUserInfo>();
-        foreach (SearchResult sr in searcher.FindAll())
+        using (DirectoryEntry root = new DirectoryEntry(Helper.ReadConfigValue(dt, "path").ToString(),
+            Helper.ReadConfigValue(dt, "username").ToString(), Helper.ReadConfigValue(dt, "password").ToString()))
+        using (DirectorySearcher searcher = new DirectorySearcher(root, "(&(objectClass=person)(|(cn=" + k + ")(displayName=" + k + ")(mail=" + k + ")))"))
         {
-            ADUserInfo user = new ADUserInfo();
-            user.DisplayName = sr.Properties["displayName"].Count > 0 ? sr.Properties["displayName"][0].ToString() : "";
-            user.Email = sr.Properties["mail"].Count > 0 ? sr.Properties["mail"][0].ToString() : "";
-            users.Add(user);
+            searcher.PropertiesToLoad.Add("displayName");
+            searcher.PropertiesToLoad.Add("mail");
+            foreach (SearchResult sr in searcher.FindAll())
+            {
+                ADUserInfo user = new ADUserInfo();
+                user.DisplayName = First(sr, "displayName");
+                user.Email = First(sr, "mail");
+                users.Add(user);
+            }
         }
         return users.Count > 0 ? users : null;
+    }
+
+    // Mono gives null for an attribute the entry lacks.
+    private static string First(SearchResult sr, string name)
+    {
+        ResultPropertyValueCollection values = sr.Properties[name];
+        return values != null && values.Count > 0 ? values[0].ToString() : "";
     }
 }

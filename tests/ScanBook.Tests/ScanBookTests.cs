@@ -68,8 +68,16 @@ public class ScanBookTests
         wx.CreateCalendarItem("3", "room", urlB + "3.eml", "结束的会议", BookHelper.FormatDate(now.AddMinutes(-20)), BookHelper.FormatDate(now.AddMinutes(-10)));
         DBHelper.Instance.ExeNonquery("insert into book_cache(roomid,subject,begintime,endtime) values(" + roomB + ",'old','2000-01-01','2000-01-01')");
 
+        // calendars that other tests left on servers that do not exist are set aside for this run
+        DataTable others = DBHelper.Instance.ExeDataSet("select id, url from book_categories where url like 'http%' and url not like 'http://127.0.0.1:8081/%'").Tables[0];
+        foreach (DataRow r in others.Rows) DBHelper.Instance.ExeNonquery("update book_categories set url='' where id=" + r["id"]);
         string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Unique("scan"))).FullName;
-        Assert.Equal("", RunScanBook(dir));
+        try { Assert.Equal("", RunScanBook(dir)); }
+        finally
+        {
+            foreach (DataRow r in others.Rows)
+                DBHelper.Instance.ExeNonquery("update book_categories set url=@url where id=" + r["id"], new[] { new System.Data.SqlClient.SqlParameter("@url", r["url"]) });
+        }
 
         DataTable cache = DBHelper.Instance.ExeDataSet("select * from book_cache where roomid in (" + roomA + "," + roomB + ") order by begintime").Tables[0];
         Assert.Equal(3, cache.Rows.Count);

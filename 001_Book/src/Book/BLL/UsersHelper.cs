@@ -34,11 +34,12 @@ namespace Book.BLL
         }
 
         /// <summary>
-        /// Signs in the Windows user "DOMAIN\name" or "name", adding the user when missing.
+        /// Signs in the Windows user "DOMAIN\name" or "name", adding the user when missing;
+        /// not a user already signed in here (whose name is a uid).
         /// </summary>
         public static void LoginAd(string name)
         {
-            if (string.IsNullOrEmpty(name))
+            if (string.IsNullOrEmpty(name) || HttpContext.Current.User != null && HttpContext.Current.User.Identity is FormsIdentity)
             {
                 return;
             }
