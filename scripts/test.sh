@@ -2,7 +2,7 @@
 # Builds everything, starts the services the tests need, runs both test assemblies under Mono and
 # prints one closing line "N passed, N failed".
 cd "$(dirname "$0")/.."
-export TZ=Asia/Shanghai MONO_IOMAP=all
+export TZ=Asia/Shanghai
 bash scripts/build.sh || exit 1
 bash scripts/site.sh start || { bash scripts/site.sh stop; exit 1; }
 bash scripts/mailad.sh start || { bash scripts/site.sh stop; exit 1; }

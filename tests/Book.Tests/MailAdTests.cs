@@ -15,8 +15,7 @@ using Xunit;
 // and slapd on 127.0.0.1:389 with scripts/ldap/people.ldif.
 public class MailAdTests
 {
-    static readonly string Root = Up(AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/'));
-    static string Up(string d) { return Directory.Exists(d + "/001_Book") ? d + "/001_Book/src/Book/" : Up(Path.GetDirectoryName(d)); }
+    static readonly string Root = Site.Dir;
     static readonly string Tag = DateTime.Now.Ticks.ToString("x");
     static int n;
 

@@ -15,6 +15,8 @@ using System.Web;
 public class Site
 {
     public const string Root = "http://127.0.0.1:8080/";
+    /// <summary>The site's folder in this checkout.</summary>
+    public static readonly string Dir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../001_Book/src/Book/"));
     private readonly CookieContainer cookies = new CookieContainer();
     public string Url;
     public string Html;
