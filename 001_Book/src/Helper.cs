@@ -60,6 +60,11 @@ public class Helper
             node.SetAttribute("key", key);
             doc.SelectSingleNode("/configuration/appSettings").AppendChild(node);
         }
+        else if (node.GetAttribute("value") == value)
+        {
+            // saving web.config restarts the site: leave it alone when nothing changes
+            return;
+        }
         node.SetAttribute("value", value);
         doc.Save(path);
     }
