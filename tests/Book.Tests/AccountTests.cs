@@ -2,6 +2,7 @@ using System;
 using System.Data.SqlClient;
 using Xunit;
 
+[Collection("site")]
 public class AccountTests
 {
     static object Scalar(string sql, string name)

@@ -6,6 +6,7 @@ using System.Text.RegularExpressions;
 using Book.BLL;
 using Xunit;
 
+[Collection("site")]
 public class BookingTests
 {
     static readonly string Tag = DateTime.Now.Ticks.ToString("x");

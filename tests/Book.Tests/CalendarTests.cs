@@ -9,6 +9,7 @@ using System.Text.RegularExpressions;
 using Book.BLL;
 using Xunit;
 
+[Collection("site")]
 public class CalendarTests
 {
     static string Tag() { return Guid.NewGuid().ToString("N").Substring(0, 10); }

@@ -8,6 +8,7 @@ using Xunit;
 /// <summary>
 /// The data calls of part 1 against the SQL Server stand-in.
 /// </summary>
+[Collection("site")]
 public class DataTests
 {
     static string Unique(string name)

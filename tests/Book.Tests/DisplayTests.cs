@@ -9,6 +9,7 @@ using System.Xml.Linq;
 using Xunit;
 
 /// <summary>Room display pages, the JSON feeds and BookService.asmx (jobs 23-25).</summary>
+[Collection("site")]
 public class DisplayTests : IDisposable
 {
     private readonly string tag = "p5" + DateTime.Now.Ticks;

@@ -9,6 +9,7 @@ using Xunit;
 /// <summary>
 /// The calendar calls of part 1 against the Exchange stand-in (scripts/services.sh).
 /// </summary>
+[Collection("site")]
 public class ExchangeTests
 {
     public static string Calendar(string name)

@@ -13,6 +13,7 @@ using Xunit;
 
 // Needs scripts/mailad.sh start: SMTP on 127.0.0.1:25 (one file a message in /tmp/book-services/mail/new)
 // and slapd on 127.0.0.1:389 with scripts/ldap/people.ldif.
+[Collection("site")]
 public class MailAdTests
 {
     static readonly string Root = Site.Dir;

@@ -5,6 +5,7 @@ using System.Runtime.Serialization;
 using Book.BLL;
 using Xunit;
 
+[Collection("site")]
 public class RulesTests
 {
     static DataTable Rows(params string[] spans)

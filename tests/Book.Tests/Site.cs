@@ -7,6 +7,22 @@ using System.Text.RegularExpressions;
 using System.Web;
 
 /// <summary>
+/// All test classes run in this one collection, whose fixture reads the connection string before any
+/// test touches System.Web: after that, Mono's configuration no longer sees the test's App.config.
+/// </summary>
+[Xunit.CollectionDefinition("site")]
+public class SiteCollection : Xunit.ICollectionFixture<SiteCollection.Config>
+{
+    public class Config
+    {
+        public Config()
+        {
+            Xunit.Assert.NotNull(DBHelper.ConnectionString);
+        }
+    }
+}
+
+/// <summary>
 /// A browser-like client of the started site (scripts/site.sh): keeps cookies, follows redirects,
 /// and posts the last page's form back with its current values, as a browser submits it.
 /// Fields are given as "name=value"; a name matches the full field name or its last "$" part;
