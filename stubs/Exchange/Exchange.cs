@@ -63,21 +63,24 @@ static class Exchange
                         while (!string.IsNullOrEmpty(r.ReadLine())) { }
                     }
                     else if (int.TryParse(Hd("Content-Length"), out var cl)) r.Read(body, cl);
+                    // Mono's client fails a request without a body ("Error writing headers") when the answer
+                    // comes before it has finished sending; a short pause keeps the answer behind it
+                    if (body.Count == 0) Thread.Sleep(20);
                     string host = Hd("Host") is var hs && hs != "" ? hs : "127.0.0.1:" + ((IPEndPoint)tcp.Client.LocalEndPoint).Port;
                     int code; string xml;
                     try { lock (Items) (code, xml) = Handle(rq[0].ToUpperInvariant(), rq[1], host, body.ToArray()); }
                     catch (Exception) { (code, xml) = (400, null); }
+                    bool close = Hd("Connection").Contains("close", StringComparison.OrdinalIgnoreCase)
+                        || rq.Length > 2 && rq[2] == "HTTP/1.0" && !Hd("Connection").Contains("keep-alive", StringComparison.OrdinalIgnoreCase);
                     var data = xml == null ? Array.Empty<byte>() : new UTF8Encoding(false).GetBytes(xml);
                     string reason = code switch { 200 => "OK", 201 => "Created", 204 => "No Content", 207 => "Multi-Status", 400 => "Bad Request", 404 => "Not Found", _ => "Method Not Allowed" };
                     var head = $"HTTP/1.1 {code} {reason}\r\n" + (code == 204 ? "" : $"Content-Length: {data.Length}\r\n")
                         + (xml != null ? "Content-Type: text/xml; charset=\"utf-8\"\r\n" : "")
                         + (code == 200 && xml == null ? "DAV: 1, 2\r\nMS-Author-Via: DAV\r\n" : "")
                         + (code == 405 ? "Allow: OPTIONS, PROPFIND, PROPPATCH, SEARCH, DELETE, MKCOL\r\n" : "")
-                        + "Connection: close\r\n\r\n";
-                    // one request a connection: Mono's client, reusing a kept-alive connection whose
-                    // last response it closed unread, now and then fails with "Error writing headers"
+                        + (close ? "Connection: close\r\n" : "") + "\r\n";
                     ns.Write(Encoding.ASCII.GetBytes(head).Concat(data).ToArray());
-                    break;
+                    if (close) break;
                 }
             }
             catch (Exception) { }
