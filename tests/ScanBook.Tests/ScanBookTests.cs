@@ -61,7 +61,7 @@ public class ScanBookTests
         DateTime now = DateTime.Now;
         WebExchange wx = new WebExchange(urlA);
         wx.CreateCalendarItem("1", "room", urlA + "1.eml", "当前会议", BookHelper.FormatDate(now.AddMinutes(-5)), BookHelper.FormatDate(now.AddMinutes(5)));
-        wx.CreateCalendarItem("2", "room", urlB + "2.eml", "稍后会议", BookHelper.FormatDate(now.AddMinutes(6)), BookHelper.FormatDate(now.AddMinutes(15)));
+        wx.CreateCalendarItem("2", "room", urlB + "2.eml", "稍后会议", BookHelper.FormatDate(now.AddMinutes(1)), BookHelper.FormatDate(now.AddMinutes(2)));
         wx.CreateCalendarItem("3", "room", urlB + "3.eml", "结束的会议", BookHelper.FormatDate(now.AddMinutes(-20)), BookHelper.FormatDate(now.AddMinutes(-10)));
         DBHelper.Instance.ExeNonquery("insert into book_cache(roomid,subject,begintime,endtime) values(" + roomB + ",'old','2000-01-01','2000-01-01')");
 
