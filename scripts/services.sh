@@ -17,5 +17,6 @@ start)
     ;;
 stop)
     for p in $run/*.pid; do [ -f "$p" ] && kill "$(cat "$p")" 2>/dev/null; rm -f "$p"; done
+    pg_ctlcluster 15 main stop 2>/dev/null
     ;;
 esac
