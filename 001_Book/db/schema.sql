@@ -17,7 +17,7 @@ create table book_schedular (id int identity(1,1) primary key, title nvarchar(40
 go
 create table book_log (id int identity(1,1) primary key, contents nvarchar(max), username nvarchar(200), createdate datetime default getdate())
 go
-create table book_cache (id int identity(1,1) primary key, roomid int, subject nvarchar(4000), location nvarchar(1000),
+create table book_cache (id int, roomid int, subject nvarchar(4000), location nvarchar(1000),
  begintime datetime, endtime datetime, href nvarchar(1000), createdate datetime default getdate())
 go
 create view v_booklist as select id, roomid, subject, location, begintime, endtime, href, createdate from book_cache

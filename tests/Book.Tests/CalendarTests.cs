@@ -50,7 +50,7 @@ public class CalendarTests
     }
 
     // The all-rooms pages fail on a room without a reachable calendar (other tests leave some): give those an empty one meanwhile.
-    static void AllRooms(Action a)
+    internal static void AllRooms(Action a)
     {
         DataTable t = DBHelper.Instance.ExeDataSet("select id, url from book_categories where cattype='room' and (url is null or url not like 'http://127.0.0.1:8081/%')").Tables[0];
         foreach (DataRow r in t.Rows) Q("update book_categories set url='http://127.0.0.1:8081/exchange/none/Calendar/' where id=@p0", r["id"]);

@@ -1,11 +1,14 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
+using Book.BLL;
 using Xunit;
 
 /// <summary>Room display pages, the JSON feeds and BookService.asmx (jobs 23-25).</summary>
@@ -40,10 +43,10 @@ public class DisplayTests : IDisposable
         return Convert.ToInt32(Sql("insert into book_categories(catname,cattype,hasprojector,prev2,ip,flash) values(@n,'room',1,1,'','~/swf/a.swf') select scope_identity()", "@n", name + tag));
     }
 
-    private int Cache(int room, string subject, DateTime b, DateTime e)
+    private void Cache(int room, int id, string subject, DateTime b, DateTime e)
     {
-        return Convert.ToInt32(Sql("insert into book_cache(roomid,subject,location,begintime,endtime) values(@r,@s,'loc',@b,@e) select scope_identity()",
-            "@r", room, "@s", subject + tag, "@b", b, "@e", e));
+        Sql("insert into book_cache(id,roomid,subject,location,begintime,endtime) values(@id,@r,@s,'loc',@b,@e)",
+            "@id", id, "@r", room, "@s", subject + tag, "@b", b, "@e", e);
     }
 
     private int Booking(int room, string intro, DateTime b, DateTime e, int process)
@@ -77,26 +80,50 @@ public class DisplayTests : IDisposable
         Assert.DoesNotContain("取消" + tag, s.Html);
     }
 
+    // ScanBook as its users run it (README): copies every calendar into book_cache and ends.
+    private static void ScanBook()
+    {
+        string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "scan" + DateTime.Now.Ticks)).FullName;
+        ProcessStartInfo psi = new ProcessStartInfo("xvfb-run", "-a mono " + Path.GetFullPath(Site.Dir + "../../../002_Sylarex/bin/ScanBook.exe"));
+        psi.WorkingDirectory = dir;
+        psi.UseShellExecute = false;
+        using (Process p = Process.Start(psi)) Assert.True(p.WaitForExit(120000), "ScanBook did not end by itself");
+        Assert.False(File.Exists(Path.Combine(dir, "errorlog.txt")));
+    }
+
+    private static string[] Ends(int except)
+    {
+        return DBHelper.Instance.ExeDataSet("select id, endtime from book_booklist where id<>" + except + " order by id").Tables[0].Rows
+            .Cast<DataRow>().Select(x => x["id"] + " " + x["endtime"]).ToArray();
+    }
+
     [Fact]
     public void CloseEndsTheRunningBooking()
     {
         int r = Room("结束");
+        Sql("update book_categories set url=@u where id=@id", "@u", "http://127.0.0.1:8081/exchange/" + tag + "/Calendar/", "@id", r);
         int b = Booking(r, "会", At(-30), At(30), 1);
+        MOService.CreateNewAppoint(r, b, "会" + tag, BookHelper.FormatDate(At(-30)), BookHelper.FormatDate(At(30)));
+        string[] others = Ends(b);
+        CalendarTests.AllRooms(ScanBook);
         Site s = new Site();
-        s.Get("Wap/Close.aspx?roomid=" + r + "&bookid=" + b);
+        string bookid = Regex.Match(s.Get("GetAjaxCurrentBook.aspx?roomid=" + r), "\"bookid\":\"([^\"]*)\"").Groups[1].Value;
+        Assert.Equal(b.ToString(), bookid);
+        s.Get("Wap/Close.aspx?roomid=" + r + "&bookid=" + bookid);
         s.Postback("ctl00$ContentPlaceHolder1$lk", "");
         Assert.EndsWith("/Wap/room.aspx?roomid=" + r, s.Url, StringComparison.OrdinalIgnoreCase);
         DateTime end = (DateTime)Sql("select endtime from book_booklist where id=@id", "@id", b);
         Assert.InRange(end, DateTime.Now.AddMinutes(-1), DateTime.Now);
+        Assert.Equal(others, Ends(b));
     }
 
     [Fact]
     public void FeedsGiveTodaysAndCurrentEntries()
     {
         int r = Room("源");
-        Cache(r, "later", At(5), At(10));
-        int cur = Cache(r, "now", At(-30), At(30));
-        Cache(r, "ended", At(-90), At(-60));
+        Cache(r, 0, "later", At(5), At(10));
+        Cache(r, 7, "now", At(-30), At(30));
+        Cache(r, 0, "ended", At(-90), At(-60));
         Site s = new Site();
         s.Get("GetAjaxBookList.aspx?roomid=" + r);
         Assert.Equal(new[] { "now" + tag, "later" + tag }, Intros(s.Html));
@@ -104,7 +131,7 @@ public class DisplayTests : IDisposable
         s.Get("GetAjaxCurrentBook.aspx?roomid=" + r);
         Assert.Equal(new[] { "now" + tag }, Intros(s.Html));
         Assert.Contains("\"begintime\":\"" + At(-30).ToString("HH:mm:ss"), s.Html);
-        Assert.Contains("\"asset\":\" 投影仪,音响,\",  \"currentroomname\":\"源" + tag + "\",  \"flash\":\"../swf/a.swf\",  \"bookid\":\"" + cur + "\"", s.Html);
+        Assert.Contains("\"asset\":\" 投影仪,音响,\",  \"currentroomname\":\"源" + tag + "\",  \"flash\":\"../swf/a.swf\",  \"bookid\":\"7\"", s.Html);
     }
 
     [Fact]
@@ -141,7 +168,7 @@ public class DisplayTests : IDisposable
     public void IdleOrUnknownRoomGivesTheEmptyForms()
     {
         int r = Room("空");
-        Cache(r, "ended", At(-90), At(-60));
+        Cache(r, 0, "ended", At(-90), At(-60));
         Booking(r, "ended", At(-90), At(-60), 1);
         Site s = new Site();
         s.Get("GetAjaxCurrentBook.aspx?roomid=" + r);
@@ -161,8 +188,8 @@ public class DisplayTests : IDisposable
     public void PagesAndFeedsFindTheRoomByTheCallersAddress()
     {
         int r = Room("地址");
-        int cur = Cache(r, "now", At(-30), At(30));
-        Booking(r, "周会", At(-30), At(30), 1);
+        int cur = Booking(r, "周会", At(-30), At(30), 1);
+        Cache(r, cur, "now", At(-30), At(30));
         DataTable held = DBHelper.Instance.ExeDataSet("select id from book_categories where ip='127.0.0.1'").Tables[0];
         try
         {

@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Xml;
 using Sylarex.Book;
@@ -62,7 +63,7 @@ public class ScanBookTests
         WebExchange wx = new WebExchange(urlA);
         wx.CreateCalendarItem("1", "room", urlA + "1.eml", "当前会议", BookHelper.FormatDate(now.AddMinutes(-5)), BookHelper.FormatDate(now.AddMinutes(5)));
         wx.CreateCalendarItem("2", "room", urlB + "2.eml", "稍后会议", BookHelper.FormatDate(now.AddMinutes(1)), BookHelper.FormatDate(now.AddMinutes(2)));
-        wx.CreateCalendarItem("3", "room", urlB + "3.eml", "结束的会议", BookHelper.FormatDate(now.AddMinutes(-20)), BookHelper.FormatDate(now.AddMinutes(-10)));
+        wx.CreateCalendarItem("3", "room", urlB + "ended.eml", "结束的会议", BookHelper.FormatDate(now.AddMinutes(-20)), BookHelper.FormatDate(now.AddMinutes(-10)));
         DBHelper.Instance.ExeNonquery("insert into book_cache(roomid,subject,begintime,endtime) values(" + roomB + ",'old','2000-01-01','2000-01-01')");
 
         // calendars that other tests left on servers that do not exist are set aside for this run
@@ -78,6 +79,8 @@ public class ScanBookTests
 
         DataTable cache = DBHelper.Instance.ExeDataSet("select * from book_cache where roomid in (" + roomA + "," + roomB + ") order by begintime").Tables[0];
         Assert.Equal(3, cache.Rows.Count);
+        // the booking id from the item's name; an item named otherwise (made outside the site) gets 0
+        Assert.Equal(new[] { 0, 1, 2 }, cache.Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["id"])));
         Assert.Equal("当前会议", cache.Select("roomid=" + roomA)[0]["subject"]);
         Assert.Equal(now.AddMinutes(-5).ToString("yyyy-MM-dd HH:mm"), ((DateTime)cache.Select("roomid=" + roomA)[0]["begintime"]).ToString("yyyy-MM-dd HH:mm"));
 

@@ -10,7 +10,7 @@ function load() {
     x.onload = function () {
         var c = JSON.parse(x.responseText)[0], a = document.getElementById('close');
         document.getElementById('room').textContent = c.currentroomname;
-        document.getElementById('cur').textContent = c.bookid == '0' ? '空闲' : c.begintime.substr(0, 5) + '-' + c.endtime.substr(0, 5) + ' ' + c.intro;
+        document.getElementById('cur').textContent = c.begintime == '0' ? '空闲' : c.begintime.substr(0, 5) + '-' + c.endtime.substr(0, 5) + ' ' + c.intro;
         a.href = 'Close.aspx?roomid=' + roomid + '&bookid=' + c.bookid;
         a.style.display = c.bookid == '0' ? 'none' : '';
     };

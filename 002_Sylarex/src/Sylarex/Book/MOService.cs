@@ -10,7 +10,8 @@ namespace Sylarex.Book
     {
         /// <summary>
         /// Copies the calendar of every place with a calendar (http) url into book_cache, replacing that
-        /// place's earlier rows. The calendars are read from two days before now on.
+        /// place's earlier rows. The calendars are read from two days before now on. A row's id is the booking id
+        /// that names the site's item ("6.eml" is booking 6); an item named otherwise gets 0.
         /// </summary>
         public static void WriteCalendarToDb()
         {
@@ -35,14 +36,17 @@ namespace Sylarex.Book
                     {
                         continue;
                     }
+                    int bookid;
+                    int.TryParse(System.IO.Path.GetFileNameWithoutExtension(Text(prop, "a:href", ns)), out bookid);
                     SqlParameter[] item = {
+                        new SqlParameter("@id", bookid),
                         new SqlParameter("@roomid", place["id"]),
                         new SqlParameter("@subject", Text(prop, "m:subject", ns)),
                         new SqlParameter("@location", Text(prop, "c:location", ns)),
                         new SqlParameter("@begintime", Convert.ToDateTime(Text(prop, "c:dtstart", ns))),
                         new SqlParameter("@endtime", Convert.ToDateTime(end.InnerText)),
                         new SqlParameter("@href", Text(prop, "a:href", ns)) };
-                    DBHelper.Instance.ExeNonquery(" insert into book_cache(roomid,subject,location,begintime,endtime,href) values(@roomid,@subject,@location,@begintime,@endtime,@href) ", item);
+                    DBHelper.Instance.ExeNonquery(" insert into book_cache(id,roomid,subject,location,begintime,endtime,href) values(@id,@roomid,@subject,@location,@begintime,@endtime,@href) ", item);
                 }
             }
         }
