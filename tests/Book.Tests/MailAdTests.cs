@@ -62,7 +62,7 @@ public class MailAdTests
     }
 
     // Gets page until the restarted site shows there what ready looks for.
-    static void Await(Site s, string page, Func<string, bool> ready)
+    internal static void Await(Site s, string page, Func<string, bool> ready)
     {
         for (int i = 0; i < 300 && !ready(s.Get(page)); i++) Thread.Sleep(200);
     }

@@ -144,7 +144,8 @@ public class Site
         }
         foreach (Match m in Regex.Matches(Html, "<textarea[^>]*>(.*?)</textarea>", RegexOptions.Singleline | RegexOptions.IgnoreCase))
         {
-            form[Attr(m.Value, "name")] = WebUtility.HtmlDecode(m.Groups[1].Value).TrimStart('\n');
+            // a browser drops only the first line break of a text area's content
+            form[Attr(m.Value, "name")] = Regex.Replace(WebUtility.HtmlDecode(m.Groups[1].Value), "^\r?\n", "");
         }
         return form;
     }

@@ -70,7 +70,7 @@ namespace Book.Admin
         protected void Update()
         {
             System.IO.StreamWriter sw = new System.IO.StreamWriter(Server.MapPath(xmlpath), false); //第二个值是false是覆盖式的写入，true是把新信息添加到尾部
-            sw.Write(txt_ad.Text); //将服务器的变量写入文本文件
+            sw.Write(txt_ad.Text.TrimStart()); //将服务器的变量写入文本文件
             sw.Close(); //关闭文本文件
 
             if (usead.Checked)
