@@ -112,11 +112,13 @@ public class CalendarTests
         Appoint(a, 1, "ma" + t, DateTime.Today.AddHours(9));
         Appoint(a, 2, "next" + t, tomorrow.AddHours(9));
         Appoint(b, 1, "mb" + t, DateTime.Today.AddHours(15));
+        Appoint(b, 2, "late" + t, DateTime.Today.AddHours(20));
         Site s = new Site();
         AllRooms(() => s.Get("Book/Viewtoday.aspx"));
         string ra = Part(s.Html, ">ta" + t + "</th>", "rowheader"), rb = Part(s.Html, ">tb" + t + "</th>", "rowheader");
         Assert.Contains("ma" + t, ra);
         Assert.Contains("mb" + t, rb);
+        Assert.Contains("late" + t + " 20:00-21:00", rb);
         Assert.DoesNotContain("next" + t, s.Html);
         AllRooms(() => s.Postback("ctl00$cont_form$DayPilotScheduler1", "Command|navigate|" + S(tomorrow) + "|" + S(tomorrow.AddDays(1))));
         Assert.Contains("next" + t, Part(s.Html, ">ta" + t + "</th>", "rowheader"));
@@ -139,6 +141,9 @@ public class CalendarTests
         Assert.Equal("新事件", r.Rows[0]["title"]);
         Assert.Equal(d.AddHours(10), r.Rows[0]["begintime"]);
         Assert.Contains("新事件", s.Html);
+        s.Postback("ctl00$cont_form$DayPilotCalendar1", "TimeRangeSelected|" + S(d.AddHours(16)) + "|" + S(d.AddHours(17)));
+        Assert.Equal(200, s.Status);
+        Assert.Contains("title=\"新的事件 16:00-17:00\"", s.Html);
         int id1 = (int)r.Rows[0]["id"], id2 = (int)r.Rows[1]["id"];
         s.Postback("ctl00$cont_form$DayPilotCalendar1", "EventEdit|" + id1 + "|review");
         s.Postback("ctl00$cont_form$DayPilotCalendar1", "EventMove|" + id1 + "|" + S(d.AddHours(12)) + "|" + S(d.AddHours(13)));

@@ -95,12 +95,14 @@ namespace Book.Book
 
         protected void DayPilotCalendar1_TimeRangeSelected(object sender, TimeRangeSelectedEventArgs e)
         {
+            table = SchedularHelper.GetLogData(uid).Tables[0];
             DataRow row = table.NewRow(); //新增行
-            row["starttime"] = e.Start;
+            row["begintime"] = e.Start;
             row["endtime"] = e.End;
-            row["name"] = "新的事件";
+            row["title"] = "新的事件";
             table.Rows.Add(row);
             table.AcceptChanges(); //保存
+            DayPilotCalendar1.DataSource = table;
             DayPilotCalendar1.DataBind();
             DayPilotCalendar1.Update();
         }

@@ -6,7 +6,7 @@
         DataTextField="title" DataValueField="id" OnVisibleRangeChanged="DayPilotNavigator1_VisibleRangeChanged" />
     </td><td style="vertical-align:top;width:100%">
     <DayPilot:DayPilotScheduler ID="DayPilotScheduler1" runat="server" DataStartField="begintime" DataEndField="endtime" DataTextField="title"
-        DataValueField="id" DataResourceField="roomid" Days="1" BusinessBeginsHour="7" BusinessEndsHour="20" HeightSpec="BusinessHoursNoScroll"
+        DataValueField="id" DataResourceField="roomid" Days="1" BusinessBeginsHour="7" BusinessEndsHour="20"
         OnCommand="DayPilotScheduler1_Command" />
     </td></tr></table>
 </asp:Content>
