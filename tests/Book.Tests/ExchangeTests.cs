@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.IO;
+using System.Linq;
 using System.Xml;
 using Book.BLL;
 using Sylarex.Book;
@@ -73,11 +74,18 @@ public class ExchangeTests
         info.Name = "2.eml";
         info.Subject = "info";
         info.Location = "A";
+        info.BeginTime = start.AddHours(3);
+        info.EndTime = start.AddHours(4);
+        info.ResponseRequested = true;
         wx.CreateCalendarItem(info);
 
-        XmlDocument found = wx.SearchItems("<?xml version=\"1.0\"?><D:searchrequest xmlns:D=\"DAV:\"><D:sql>SELECT \"urn:schemas:httpmail:subject\" FROM \""
+        XmlDocument found = wx.SearchItems("<?xml version=\"1.0\"?><D:searchrequest xmlns:D=\"DAV:\"><D:sql>SELECT \"urn:schemas:httpmail:subject\",\"urn:schemas:calendar:dtstart\",\"urn:schemas:calendar:dtend\",\"urn:schemas:calendar:responserequested\" FROM \""
             + url + "\"</D:sql></D:searchrequest>");
         Assert.Equal(2, found.GetElementsByTagName("subject", "urn:schemas:httpmail:").Count);
+        XmlElement prop = (XmlElement)found.GetElementsByTagName("subject", "urn:schemas:httpmail:").Cast<XmlNode>().First(x => x.InnerText == "info").ParentNode;
+        Assert.Equal(start.AddHours(3), DateTime.Parse(prop["dtstart", "urn:schemas:calendar:"].InnerText));
+        Assert.Equal(start.AddHours(4), DateTime.Parse(prop["dtend", "urn:schemas:calendar:"].InnerText));
+        Assert.Equal("1", prop["responserequested", "urn:schemas:calendar:"].InnerText);
 
         string dir = Environment.CurrentDirectory;
         Environment.CurrentDirectory = Path.GetTempPath();

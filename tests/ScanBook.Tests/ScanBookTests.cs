@@ -117,13 +117,21 @@ public class ScanBookTests
         CalendarItemInfo info = new CalendarItemInfo();
         info.Name = "2.eml";
         info.Subject = "x & y";
+        info.BeginTime = start.AddHours(3);
+        info.EndTime = start.AddHours(4);
+        info.ResponseRequested = true;
         wx.CreateCalendarItem(info);
 
-        XmlDocument found = wx.SearchItems("<?xml version=\"1.0\"?><D:searchrequest xmlns:D=\"DAV:\"><D:sql>SELECT \"urn:schemas:httpmail:subject\",\"urn:schemas:calendar:dtstart\" FROM \""
+        XmlDocument found = wx.SearchItems("<?xml version=\"1.0\"?><D:searchrequest xmlns:D=\"DAV:\"><D:sql>SELECT \"urn:schemas:httpmail:subject\",\"urn:schemas:calendar:dtstart\",\"urn:schemas:calendar:dtend\",\"urn:schemas:calendar:responserequested\" FROM \""
             + url + "\" WHERE \"urn:schemas:calendar:dtstart\" &gt;= '" + DateTime.Today.ToString("yyyy/MM/dd HH:mm:ss") + "'</D:sql></D:searchrequest>");
         XmlNodeList subjects = found.GetElementsByTagName("subject", "urn:schemas:httpmail:");
-        Assert.Equal(1, subjects.Count);
+        Assert.Equal(2, subjects.Count);
         Assert.Equal("A<B & C 会议", subjects[0].InnerText);
+        XmlElement prop = (XmlElement)subjects[1].ParentNode;
+        Assert.Equal("x & y", prop["subject", "urn:schemas:httpmail:"].InnerText);
+        Assert.Equal(start.AddHours(3), DateTime.Parse(prop["dtstart", "urn:schemas:calendar:"].InnerText));
+        Assert.Equal(start.AddHours(4), DateTime.Parse(prop["dtend", "urn:schemas:calendar:"].InnerText));
+        Assert.Equal("1", prop["responserequested", "urn:schemas:calendar:"].InnerText);
 
         string dir = Environment.CurrentDirectory;
         Environment.CurrentDirectory = Path.GetTempPath();

@@ -100,13 +100,13 @@ namespace Sylarex.Book {
 				// "e" & "g" need be lower case
 
 				string xmlCalendarAttendee = "<cal:location>" + EscapeXml(itemInfo.Location) + "</cal:location>" +
-					"<cal:dtstart dt:dt=\"dateTime.tz\">2005-04-24T08:00:00.000Z</cal:dtstart>" +
-					"<cal:dtend dt:dt=\"dateTime.tz\">2005-04-24T08:40:00.000Z</cal:dtend>" +
+					"<cal:dtstart dt:dt=\"dateTime.tz\">" + BookHelper.FormatDate(itemInfo.BeginTime) + "</cal:dtstart>" +
+					"<cal:dtend dt:dt=\"dateTime.tz\">" + BookHelper.FormatDate(itemInfo.EndTime) + "</cal:dtend>" +
 					"<cal:instancetype dt:dt=\"int\">" + EscapeXml(itemInfo.InstanceType) + "</cal:instancetype>" +
 					"<cal:busystatus>" + EscapeXml(itemInfo.BusyStatus) + "</cal:busystatus>" +
 					"<cal:meetingstatus> " + EscapeXml(itemInfo.MeetingStatus) + "</cal:meetingstatus>" +
 					"<cal:alldayevent dt:dt=\"boolean\">" + itemInfo.GetBoolInt(itemInfo.IsAllDayEvent) + "</cal:alldayevent>" +
-					"<cal:responserequested dt:dt=\"boolean\">" + itemInfo.GetBoolInt(itemInfo.IsAllDayEvent) + "</cal:responserequested>" +
+					"<cal:responserequested dt:dt=\"boolean\">" + itemInfo.GetBoolInt(itemInfo.ResponseRequested) + "</cal:responserequested>" +
 					"<cal:reminderoffset dt:dt=\"int\">" + EscapeXml(itemInfo.ReminderOffset) + "</cal:reminderoffset>";
 
 				string xmlMailAttendee = "<header:to>" + EscapeXml(itemInfo.MailToListMust) + "</header:to>";
