@@ -13,7 +13,7 @@ start)
     sed -e "s#SITE_ROOT#$root#; s#RUN#$run#g" scripts/nginx.conf > $run/nginx.conf
     nginx -c $run/nginx.conf
     for i in $(seq 1 120); do
-        curl -s -o /dev/null http://127.0.0.1:8080/login.aspx && break; sleep 1
+        [ "$(curl -s -o /dev/null -w '%{http_code}' http://127.0.0.1:8080/login.aspx)" = 200 ] && break; sleep 1
     done
     echo "site: http://127.0.0.1:8080/"
     ;;

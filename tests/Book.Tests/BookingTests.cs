@@ -1,9 +1,19 @@
 using System;
 using System.Data;
+using System.Collections.Generic;
 using System.Data.SqlClient;
+using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Security.Principal;
 using System.Text.RegularExpressions;
+using System.Web;
+using System.Web.SessionState;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
 using Book.BLL;
+using Book.Book;
 using Xunit;
 
 [Collection("site")]
@@ -46,18 +56,54 @@ public class BookingTests
 
     static DateTime T(string t) { return t.Length > 5 ? DateTime.Parse(t) : D + TimeSpan.Parse(t); }
 
-    // AddBook.Button1_Click past its expiry check: conflict checks, insert, one appointment per calendar.
+    // In Site.InSite: AddBook.Button1_Click, past the page's expiry check, for the signed-in uid args[0], with the page's
+    // controls made and put into a form, each "name=value" set (a list gets the chosen item "value|text"); gives back
+    // the script blocks registered on the page and the user's newest booking id.
+    static void AddBookClick()
+    {
+        string[] a = Site.Args();
+        HttpContext.Current.RewritePath("~/Book/Addbook.aspx");
+        HttpContext.Current.User = new GenericPrincipal(new GenericIdentity(a[0]), null);
+        SessionStateUtility.AddHttpSessionStateToContext(HttpContext.Current, new HttpSessionStateContainer("s", new SessionStateItemCollection(),
+            new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+        AddBook page = new AddBook();
+        HtmlForm form = new HtmlForm();
+        page.Controls.Add(form);
+        typeof(Control).GetMethod("OnInit", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { EventArgs.Empty });
+        foreach (FieldInfo f in typeof(AddBook).GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Where(f => typeof(Control).IsAssignableFrom(f.FieldType)))
+        {
+            Control c = (Control)Activator.CreateInstance(f.FieldType);
+            c.ID = f.Name;
+            form.Controls.Add(c);
+            f.SetValue(page, c);
+        }
+        foreach (string[] kv in a.Skip(1).Select(x => x.Split(new[] { '=' }, 2)))
+        {
+            string[] v = kv[1].Split('|');
+            if (form.FindControl(kv[0]) is ListControl) ((ListControl)form.FindControl(kv[0])).Items.Add(new ListItem(v[v.Length - 1], v[0]) { Selected = true });
+            else ((ITextControl)form.FindControl(kv[0])).Text = kv[1];
+        }
+        typeof(AddBook).GetMethod("Button1_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { null, EventArgs.Empty });
+        StringWriter w = new StringWriter();
+        typeof(ClientScriptManager).GetMethod("WriteClientScriptBlocks", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page.ClientScript, new object[] { new HtmlTextWriter(w) });
+        AppDomain.CurrentDomain.SetData("a", new[] { w.ToString(), Convert.ToString(DBHelper.Instance.ExeScalar("select max(id) from book_booklist where userid=" + a[0])) });
+    }
+
+    // Books room (pc, proj: 0 for none) from s to e through Addbook's own handler: the alerts, and the user's newest booking.
+    internal static Tuple<List<string>, int> Add(Tuple<int, string> u, int room, DateTime s, DateTime e, int pc = 0, int proj = 0, string cc = "")
+    {
+        string[] r = Site.InSite(AddBookClick, u.Item1.ToString(), "txt_startdate=" + s.ToString("yyyy-MM-dd"), "ddl_starttime=" + s.ToString("HH:mm"),
+            "ddl_endtime=" + e.ToString("HH:mm"), "txt_contactname=联系人" + u.Item2, "txt_contactdept=研发部", "txt_contacttel=123", "txt_contactemail=" + u.Item2 + "@ex.com",
+            "txt_numbers=5", "txt_intro=主题" + u.Item2, "rbl_room=" + room + "|会议室" + room, "rbl_pc=" + pc + "|笔记本", "rbl_proj=" + proj + "|投影仪",
+            "cb_other1=茶水", "cb_other1=水果", "CC=" + cc, "txt_specialrequire=白板", "txt_welcomemessage=欢迎", "ddl_fontsize=20", "ddl_fontfamily=宋体", "ddl_fontcolor=red");
+        return Tuple.Create(new Site { Html = r[0] }.Alerts, r[1] == "" ? 0 : int.Parse(r[1]));
+    }
+
+    // The booking made by Add, 0 when Addbook refused it.
     static int Book(Tuple<int, string> u, int room, string from, string to, int pc = 0, int proj = 0, string cc = "")
     {
-        DateTime s = T(from), e = T(to);
-        foreach (var c in new[] { Tuple.Create(room, "room"), Tuple.Create(pc, "pc"), Tuple.Create(proj, "projector") })
-            if (c.Item1 > 0 && !MOService.ValidDateIsOk(s, e, MOService.GetOutlookCalendar(c.Item1, s.AddHours(-48), c.Item2))) return 0;
-        int id = Convert.ToInt32(Booklisthelper.InsertBooklist(u.Item2, s.ToString("yyyy-MM-dd"), s.ToString(), e.ToString(),
-            "联系人" + u.Item2, "研发部", "123", u.Item2 + "@ex.com", "5", "主题" + u.Item2, "会议室" + room, room.ToString(),
-            "笔记本", pc.ToString(), "投影仪", proj.ToString(), "茶水;水果", "", cc, "白板", BookProcess.Normal, u.Item1, "欢迎", "20", "宋体", "red", ""));
-        foreach (int c in new[] { room, pc, proj })
-            if (c > 0) MOService.CreateNewAppoint(c, id, "预定了ID为" + id + "的会议室", BookHelper.FormatDate(s), BookHelper.FormatDate(e));
-        return id;
+        var r = Add(u, room, T(from), T(to), pc, proj, cc);
+        return r.Item1.Contains("申请成功") ? r.Item2 : 0;
     }
 
     // The appointment start times of booking id in a calendar.
@@ -80,17 +126,22 @@ public class BookingTests
         Assert.Matches("<input type=\"text\" name=\"[^\"]*txt_startdate\" id=", s.Html);
 
         int room = Cat("room"), pc = Cat("pc"), proj = Cat("projector");
-        int id = Book(a, room, "09:00", "10:00", pc, proj);
-        Assert.True(id > 0);
+        var r = Add(a, room, T("09:00"), T("10:00"), pc, proj);
+        Assert.Equal(new[] { "申请成功" }, r.Item1);
+        int id = r.Item2;
         Assert.Equal(a.Item1, Convert.ToInt32(Col(id, "userid")));
         Assert.Equal(1, Convert.ToInt32(Col(id, "process")));
+        Assert.Equal("会议室" + room + "|笔记本|投影仪|茶水;水果", Col(id, "concat(roomname,'|',pcname,'|',projectorname,'|',others1)"));
         foreach (int c in new[] { room, pc, proj }) Assert.Equal(new[] { T("09:00") }, Items(c, id));
         s.Get("Book/MyBook.aspx");
         Assert.Contains("Details.aspx?id=" + id + "\"", s.Html);
 
-        Assert.Equal(0, Book(a, room, "09:30", "10:30"));
-        Assert.Equal(0, Book(a, Cat("room"), "08:00", "09:30", 0, proj));
-        Assert.True(Book(a, room, "10:00", "11:00") > 0);
+        Assert.Equal(new[] { "会议室冲突" }, Add(a, room, T("09:30"), T("10:30")).Item1);
+        Assert.Equal(new[] { "笔记本冲突" }, Add(a, Cat("room"), T("08:00"), T("09:30"), pc).Item1);
+        r = Add(a, room, T("11:00"), T("10:00"));
+        Assert.Equal(new[] { "开始时间必须小于结束时间,请重新选择时间" }, r.Item1);
+        Assert.Equal(id, r.Item2);
+        Assert.True(Book(a, room, "10:00", "11:00") > id);
     }
 
     [Fact]

@@ -83,41 +83,9 @@ public class MailAdTests
         return null;
     }
 
-    // Runs d in an app domain set up as the site's host does (it reads the site's web.config), with args.
-    static string[] InSite(CrossAppDomainDelegate d, params string[] args)
-    {
-        AppDomain ad = AppDomain.CreateDomain("site", null, AppDomain.CurrentDomain.SetupInformation);
-        ad.SetData(".appVPath", "/");
-        ad.SetData(".appPath", Root);
-        ad.SetData(".:!MonoAspNetHostedApp!:.", "yes");
-        ad.SetData("a", args);
-        try
-        {
-            ad.DoCallBack(d);
-            return (string[])ad.GetData("a");
-        }
-        finally { AppDomain.Unload(ad); }
-    }
-
-    // In InSite: a request of the site and the args.
-    static string[] Args()
-    {
-        HttpContext.Current = new HttpContext(new SimpleWorkerRequest("default.aspx", "", TextWriter.Null));
-        return (string[])AppDomain.CurrentDomain.GetData("a");
-    }
-
-    // Addbook's mail after the booking: its template filled with the fields given as pairs.
-    static void AddbookMail()
-    {
-        string[] a = Args();
-        string text = File.ReadAllText(Root + "Book/sendmail_temlate.htm");
-        for (int i = 2; i < a.Length; i += 2) text = text.Replace("$" + a[i] + "$", a[i + 1]);
-        if (Helper.GetWebconfig("issendmail") == "1") Helper.Sendmail(a[1], "[New]:Room Application/Conference ID " + a[0], text);
-    }
-
     static void LoginAd()
     {
-        string[] a = Args();
+        string[] a = Site.Args();
         UsersHelper.LoginAd(a[0]);
         HttpResponse r = HttpContext.Current.Response;
         AppDomain.CurrentDomain.SetData("a", new[] { HttpContext.Current.User == null ? "" : HttpContext.Current.User.Identity.Name,
@@ -136,14 +104,9 @@ public class MailAdTests
         With("issendmail", "1", () =>
         {
             Await(site, "Admin/Emailconfig.aspx", x => Regex.IsMatch(x, "cb_issendmail\"[^>]*checked"));
-            int id = Convert.ToInt32(Booklisthelper.InsertBooklist(u.Item2, s.ToString("yyyy-MM-dd"), s.ToString(), e.ToString(), "联系" + u.Item2, "研发部", "123", cc, "5",
-                "评审会", room, roomId.ToString(), "无需笔记本", "0", "无需投影仪", "0", "", "", cc, "白板", BookProcess.Normal, u.Item1, "", "12", "宋体", "red", ""));
-            MOService.CreateNewAppoint(roomId, id, "预定了ID为" + id + "的会议室", BookHelper.FormatDate(s), BookHelper.FormatDate(e));
-            InSite(AddbookMail, id.ToString(), cc, "txt_startdate", s.ToString("yyyy-MM-dd"), "ddl_starttime", s.ToString(), "ddl_endtime", e.ToString(),
-                "txt_contactname", "联系" + u.Item2, "txt_contactdept", "研发部", "txt_contacttel", "123", "txt_contactemail", cc, "txt_numbers", "5", "txt_intro", "评审会",
-                "rbl_room", room, "rbl_pc", "无需笔记本", "rbl_proj", "无需投影仪", "cb_other1", "", "cb_other2", "", "txt_specialrequire", "白板", "CC", cc);
+            int id = BookingTests.Add(u, roomId, s, e, 0, 0, cc).Item2;
             string m = Mail(cc, "[New]:Room Application/Conference ID " + id);
-            Assert.Contains("<td>会议室</td><td>" + room + "</td>", m);
+            Assert.Contains("<td>会议室</td><td>会议室" + roomId + "</td>", m);
             Assert.DoesNotMatch(@"\$\w+\$", m);
 
             site.Get("Book/Editbook.aspx?id=" + id);
@@ -151,7 +114,7 @@ public class MailAdTests
             Assert.Contains("更新成功", site.Alerts);
             m = Mail(cc, "[Update]:用户" + u.Item2 + "更新了ID为 " + id + " 会议室");
             foreach (string t in new[] { "<td>开始时间</td><td>" + s.ToString("yyyy-MM-dd") + " 14:00:00", "<td>结束时间</td><td>" + s.ToString("yyyy-MM-dd") + " 15:30:00",
-                "<td>会议内容</td><td>改期评审</td>", "<td>会议室</td><td>" + room, "<td>联系人</td><td>联系" + u.Item2 + "</td>", "<td>抄送</td><td>" + cc + "</td>" })
+                "<td>会议内容</td><td>改期评审</td>", "<td>会议室</td><td>" + room, "<td>联系人</td><td>联系人" + u.Item2 + "</td>", "<td>抄送</td><td>" + cc + "</td>" })
                 Assert.Contains(t, m);
             Assert.DoesNotMatch(@"\$\w+\$", m);
 
@@ -222,11 +185,11 @@ public class MailAdTests
     public void LoginAd_DomainNameAddsOrFindsTheUser_EmptyNameSignsNobodyIn()
     {
         string name = Name("ad");
-        string[] r = InSite(LoginAd, "EXAMPLE\\" + name);
+        string[] r = Site.InSite(LoginAd, "EXAMPLE\\" + name);
         object uid = Scalar("select uid from users_users where username=@p0", name);
         Assert.Equal(new[] { uid.ToString(), uid.ToString() }, r);
-        Assert.Equal(new[] { uid.ToString(), uid.ToString() }, InSite(LoginAd, name));
+        Assert.Equal(new[] { uid.ToString(), uid.ToString() }, Site.InSite(LoginAd, name));
         Assert.Equal(1, Convert.ToInt32(Scalar("select count(*) from users_users where username=@p0", name)));
-        Assert.Equal(new[] { "", "" }, InSite(LoginAd, ""));
+        Assert.Equal(new[] { "", "" }, Site.InSite(LoginAd, ""));
     }
 }

@@ -5,6 +5,7 @@ using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
+using System.Web.Hosting;
 
 /// <summary>
 /// All test classes run in this one collection, whose fixture reads the connection string before any
@@ -37,6 +38,29 @@ public class Site
     public string Url;
     public string Html;
     public int Status;
+
+    /// <summary>Runs d in an app domain set up as the site's host does (it reads the site's web.config), with args.</summary>
+    public static string[] InSite(CrossAppDomainDelegate d, params string[] args)
+    {
+        AppDomain ad = AppDomain.CreateDomain("site", null, AppDomain.CurrentDomain.SetupInformation);
+        ad.SetData(".appVPath", "/");
+        ad.SetData(".appPath", Dir);
+        ad.SetData(".:!MonoAspNetHostedApp!:.", "yes");
+        ad.SetData("a", args);
+        try
+        {
+            ad.DoCallBack(d);
+            return (string[])ad.GetData("a");
+        }
+        finally { AppDomain.Unload(ad); }
+    }
+
+    /// <summary>In InSite: a request of the site, and the args.</summary>
+    public static string[] Args()
+    {
+        HttpContext.Current = new HttpContext(new SimpleWorkerRequest("default.aspx", "", TextWriter.Null));
+        return (string[])AppDomain.CurrentDomain.GetData("a");
+    }
 
     public string Get(string path)
     {
