@@ -62,7 +62,7 @@ public class MailAdTests
     }
 
     // Gets page until the restarted site shows there what ready looks for.
-    internal static void Await(Site s, string page, Func<string, bool> ready)
+    static void Await(Site s, string page, Func<string, bool> ready)
     {
         for (int i = 0; i < 300 && !ready(s.Get(page)); i++) Thread.Sleep(200);
     }
@@ -144,8 +144,16 @@ public class MailAdTests
     {
         var u = User(true);
         Site s = SignIn(u.Item2);
-        With("isusead", "1", () =>
+        string config = File.ReadAllText(Root + "web.config"), ad = File.ReadAllText(Root + "app_data/ad.xml");
+        try
         {
+            // AD mode on through AdConfig's own save, its text box posted back as a browser does
+            s.Get("Admin/AdConfig.aspx");
+            s.Postback("usead", "", "usead=on");
+            s.Post("Button1=保存");
+            Assert.Contains("操作成功", s.Alerts);
+            Assert.Equal(ad, File.ReadAllText(Root + "app_data/ad.xml"));
+            Thread.Sleep(2000);
             // the restarted site's new session (Global.Session_Start) keeps the signed-in user
             Await(s, "Book/searchusers.aspx", x => x.Contains("zhangsan@example.com"));
             Assert.Contains("张三 &lt;zhangsan@example.com&gt;", s.Html);
@@ -176,7 +184,13 @@ public class MailAdTests
             Site anon = new Site();
             anon.Get("MyProfile.aspx");
             Assert.Contains("login.aspx", anon.Url);
-        });
+        }
+        finally
+        {
+            File.WriteAllText(Root + "app_data/ad.xml", ad);
+            File.WriteAllText(Root + "web.config", config);
+            Thread.Sleep(2000);
+        }
         Await(s, "Book/searchusers.aspx", x => !x.Contains("zhangsan"));
         Assert.Contains(u.Item2 + "@ex.com", s.Html);
     }
