@@ -80,8 +80,9 @@ public class BookingTests
         foreach (string[] kv in a.Skip(1).Select(x => x.Split(new[] { '=' }, 2)))
         {
             string[] v = kv[1].Split('|');
-            if (form.FindControl(kv[0]) is ListControl) ((ListControl)form.FindControl(kv[0])).Items.Add(new ListItem(v[v.Length - 1], v[0]) { Selected = true });
-            else ((ITextControl)form.FindControl(kv[0])).Text = kv[1];
+            Control c = form.FindControl(kv[0]);
+            if (c is ListControl) ((ListControl)c).Items.Add(new ListItem(v[v.Length - 1], v[0]) { Selected = true });
+            else ((ITextControl)c).Text = kv[1];
         }
         typeof(AddBook).GetMethod("Button1_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { null, EventArgs.Empty });
         StringWriter w = new StringWriter();

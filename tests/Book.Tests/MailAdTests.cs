@@ -6,7 +6,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Web;
-using System.Web.Hosting;
 using System.Web.Security;
 using Book.BLL;
 using Xunit;

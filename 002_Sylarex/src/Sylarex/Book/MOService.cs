@@ -36,8 +36,9 @@ namespace Sylarex.Book
                     {
                         continue;
                     }
+                    string href = Text(prop, "a:href", ns);
                     int bookid;
-                    int.TryParse(System.IO.Path.GetFileNameWithoutExtension(Text(prop, "a:href", ns)), out bookid);
+                    int.TryParse(System.IO.Path.GetFileNameWithoutExtension(href), out bookid);
                     SqlParameter[] item = {
                         new SqlParameter("@id", bookid),
                         new SqlParameter("@roomid", place["id"]),
@@ -45,7 +46,7 @@ namespace Sylarex.Book
                         new SqlParameter("@location", Text(prop, "c:location", ns)),
                         new SqlParameter("@begintime", Convert.ToDateTime(Text(prop, "c:dtstart", ns))),
                         new SqlParameter("@endtime", Convert.ToDateTime(end.InnerText)),
-                        new SqlParameter("@href", Text(prop, "a:href", ns)) };
+                        new SqlParameter("@href", href) };
                     DBHelper.Instance.ExeNonquery(" insert into book_cache(id,roomid,subject,location,begintime,endtime,href) values(@id,@roomid,@subject,@location,@begintime,@endtime,@href) ", item);
                 }
             }
