@@ -46,7 +46,7 @@ public class ExchangeTests
     [Fact]
     public void DeleteCalendar_RemovesTheBookingsItemsFromEachResource()
     {
-        int room = Category("room", Calendar("room")), pc = Category("pc", Calendar("pc")), proj = Category("projector", Calendar("proj"));
+        int room = Category("room", Calendar("room").TrimEnd('/')), pc = Category("pc", Calendar("pc")), proj = Category("projector", Calendar("proj"));
         DateTime start = DateTime.Today.AddDays(1).AddHours(15);
         object bid = Booklisthelper.InsertBooklist("u", start.ToString("yyyy-MM-dd"), start.ToString(), start.AddHours(1).ToString(), "a", "b", "c", "d", "1", "e",
             "R", room.ToString(), "P", pc.ToString(), "J", proj.ToString(), "", "", "", "", BookProcess.Normal, 1, "", "", "", "", "");
@@ -60,7 +60,13 @@ public class ExchangeTests
         {
             Assert.Empty(MOService.GetOutlookCalendar(cat, DateTime.Now, "x").Rows);
         }
+        // the room's item is gone: the PC's and projector's are still deleted
+        foreach (int cat in new[] { pc, proj })
+        {
+            MOService.CreateNewAppoint(cat, id, "s", BookHelper.FormatDate(start), BookHelper.FormatDate(start.AddHours(1)));
+        }
         Assert.Throws<System.Net.WebException>(() => MOService.DeleteCalendar(id));
+        Assert.Empty(MOService.GetOutlookCalendar(proj, DateTime.Now, "x").Rows);
     }
 
     [Fact]
@@ -69,10 +75,10 @@ public class ExchangeTests
         string url = Calendar("wx").TrimEnd('/');
         WebExchange wx = new WebExchange(WebDavSession.GetSession(OLUser.GetUser("room", "pw"), url));
         DateTime start = DateTime.Today.AddDays(1).AddHours(10);
-        wx.CreateCalendarItem("1", "room", url + "/1.eml", "周会", BookHelper.FormatDate(start), BookHelper.FormatDate(start.AddHours(1)));
+        wx.CreateCalendarItem("1", "a<b", url + "/1.eml", "周会 <A & B>", BookHelper.FormatDate(start), BookHelper.FormatDate(start.AddHours(1)));
         CalendarItemInfo info = new CalendarItemInfo();
         info.Name = "2.eml";
-        info.Subject = "info";
+        info.Subject = "info & <x>";
         info.Location = "A";
         info.BeginTime = start.AddHours(3);
         info.EndTime = start.AddHours(4);
@@ -82,24 +88,17 @@ public class ExchangeTests
         XmlDocument found = wx.SearchItems("<?xml version=\"1.0\"?><D:searchrequest xmlns:D=\"DAV:\"><D:sql>SELECT \"urn:schemas:httpmail:subject\",\"urn:schemas:calendar:dtstart\",\"urn:schemas:calendar:dtend\",\"urn:schemas:calendar:responserequested\" FROM \""
             + url + "\"</D:sql></D:searchrequest>");
         Assert.Equal(2, found.GetElementsByTagName("subject", "urn:schemas:httpmail:").Count);
-        XmlElement prop = (XmlElement)found.GetElementsByTagName("subject", "urn:schemas:httpmail:").Cast<XmlNode>().First(x => x.InnerText == "info").ParentNode;
+        XmlElement prop = (XmlElement)found.GetElementsByTagName("subject", "urn:schemas:httpmail:").Cast<XmlNode>().First(x => x.InnerText == "info & <x>").ParentNode;
         Assert.Equal(start.AddHours(3), DateTime.Parse(prop["dtstart", "urn:schemas:calendar:"].InnerText));
         Assert.Equal(start.AddHours(4), DateTime.Parse(prop["dtend", "urn:schemas:calendar:"].InnerText));
         Assert.Equal("1", prop["responserequested", "urn:schemas:calendar:"].InnerText);
 
-        string dir = Environment.CurrentDirectory;
-        Environment.CurrentDirectory = Path.GetTempPath();
-        try
-        {
-            XmlDocument props = new WebExchange(WebDavSession.GetSession(OLUser.GetUser("room", "pw"), url + "/1.eml")).GetItemFieldValue(
-                "<?xml version=\"1.0\"?><D:propfind xmlns:D=\"DAV:\"><D:allprop/></D:propfind>");
-            Assert.Equal("周会", props.GetElementsByTagName("subject", "urn:schemas:httpmail:")[0].InnerText);
-            Assert.Contains("【DEMO】周会", props.OuterXml);
-        }
-        finally
-        {
-            Environment.CurrentDirectory = dir;
-        }
+        File.Delete("C:\\jjj.xml");
+        XmlDocument props = new WebExchange(WebDavSession.GetSession(OLUser.GetUser("room", "pw")), url + "/1.eml").GetItemFieldValue(
+            "<?xml version=\"1.0\"?><D:propfind xmlns:D=\"DAV:\"><D:allprop/></D:propfind>");
+        Assert.Equal("周会 <A & B>", props.GetElementsByTagName("subject", "urn:schemas:httpmail:")[0].InnerText);
+        Assert.Contains("【DEMO】周会 &lt;A &amp; B&gt;", props.OuterXml);
+        Assert.False(File.Exists("C:\\jjj.xml"));
 
         wx.DeleteItem(url + "/1.eml");
         Assert.Throws<Exception>(() => wx.DeleteItem(url + "/1.eml"));

@@ -133,18 +133,11 @@ public class ScanBookTests
         Assert.Equal(start.AddHours(4), DateTime.Parse(prop["dtend", "urn:schemas:calendar:"].InnerText));
         Assert.Equal("1", prop["responserequested", "urn:schemas:calendar:"].InnerText);
 
-        string dir = Environment.CurrentDirectory;
-        Environment.CurrentDirectory = Path.GetTempPath();
-        try
-        {
-            XmlDocument props = new WebExchange(WebDavSession.GetSession(OLUser.GetUser("room", "pw"), url + "/2.eml")).GetItemFieldValue(
-                "<?xml version=\"1.0\"?><D:propfind xmlns:D=\"DAV:\"><D:allprop/></D:propfind>");
-            Assert.Equal("x & y", props.GetElementsByTagName("subject", "urn:schemas:httpmail:")[0].InnerText);
-        }
-        finally
-        {
-            Environment.CurrentDirectory = dir;
-        }
+        File.Delete("C:\\jjj.xml");
+        XmlDocument props = new WebExchange(WebDavSession.GetSession(OLUser.GetUser("room", "pw")), url + "/2.eml").GetItemFieldValue(
+            "<?xml version=\"1.0\"?><D:propfind xmlns:D=\"DAV:\"><D:allprop/></D:propfind>");
+        Assert.Equal("x & y", props.GetElementsByTagName("subject", "urn:schemas:httpmail:")[0].InnerText);
+        Assert.False(File.Exists("C:\\jjj.xml"));
         wx.DeleteItem(url + "/1.eml");
         Assert.Throws<Exception>(() => wx.DeleteItem(url + "/1.eml"));
         wx.CreateFolder("sub");

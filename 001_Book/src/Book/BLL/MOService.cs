@@ -534,6 +534,7 @@ namespace Book.BLL
                 myReq = (HttpWebRequest)WebRequest.Create(url);
                 myReq.Credentials = myCache;
                 myReq.Method = "PROPPATCH";
+                myReq.ContentType = "text/xml";
                 // ContentLength is the UTF-8 byte count, not the character count. One Chinese
                 // character in a subject adds 3 bytes.
                 mybyte = Encoding.UTF8.GetBytes(xmlbuf);
@@ -542,7 +543,6 @@ namespace Book.BLL
                 requestStream.Write(mybyte, 0, mybyte.Length);
                 requestStream.Close();
 
-                myReq.ContentType = "text/xml";
                 wResp = (HttpWebResponse)myReq.GetResponse();
 
                 wResp.Close();
@@ -551,6 +551,11 @@ namespace Book.BLL
             catch (Exception ex)
             {
                 throw ex;
+            }
+            finally
+            {
+                if (requestStream != null) requestStream.Close();
+                if (wResp != null) wResp.Close();
             }
         }
 
@@ -565,8 +570,6 @@ namespace Book.BLL
         /// <param name="domain">域</param>
         public static void DeleteCalendar(string calurl, int bid, string username, string password, string domain)
         {
-            // calurl is used exactly as given. Unlike CreateNewAppoint, no slash is added here, so
-            // the caller must pass a URL ending in "/" to reach the same item.
             string sbody = "";
             string saccount = "";
             string username1 = "";
@@ -579,6 +582,8 @@ namespace Book.BLL
             mysdomain = domain;
             mypassword = password;
             url = calurl;
+            if (!url.EndsWith("/"))
+                url += "/";
 
             url = url + sbody;
 
@@ -641,8 +646,9 @@ namespace Book.BLL
                 return;
             }
 
-            // An exception in one delete stops the deletes that come after it. For example, a
-            // missing room item means the PC and projector items stay.
+            // Each resource's item is deleted even when an earlier delete fails, for example
+            // a missing room item; the first failure is thrown afterwards.
+            Exception error = null;
             if (roomid > 0)
             {
                 //--1=get user name,pwd
@@ -656,7 +662,8 @@ namespace Book.BLL
                     domain = dtroom.Rows[0]["domain"].ToString();
                     calurl = dtroom.Rows[0]["url"].ToString();
 
-                    DeleteCalendar(calurl, bid, username, password, domain);
+                    try { DeleteCalendar(calurl, bid, username, password, domain); }
+                    catch (Exception ex) { error = error ?? ex; }
                 }
 
             }
@@ -672,7 +679,8 @@ namespace Book.BLL
                     domain = dtroom.Rows[0]["domain"].ToString();
                     calurl = dtroom.Rows[0]["url"].ToString();
 
-                    DeleteCalendar(calurl, bid, username, password, domain);
+                    try { DeleteCalendar(calurl, bid, username, password, domain); }
+                    catch (Exception ex) { error = error ?? ex; }
                 }
 
             }
@@ -688,9 +696,12 @@ namespace Book.BLL
                     domain = dtroom.Rows[0]["domain"].ToString();
                     calurl = dtroom.Rows[0]["url"].ToString();
 
-                    DeleteCalendar(calurl, bid, username, password, domain);
+                    try { DeleteCalendar(calurl, bid, username, password, domain); }
+                    catch (Exception ex) { error = error ?? ex; }
                 }
             }
+            if (error != null)
+                throw error;
         }
         #endregion
     }

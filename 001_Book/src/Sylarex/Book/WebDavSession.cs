@@ -66,7 +66,11 @@ namespace Sylarex.Book
             session.Proxy = proxy;
 
 
-            if (user.Domain.Equals(string.Empty))
+            if (string.IsNullOrEmpty(userMailUrl))
+            {
+                session.Credentials = new NetworkCredential(user.Name, user.Password, user.Domain);
+            }
+            else if (user.Domain.Equals(string.Empty))
             {
                 CredentialCache credentials = new CredentialCache();
                 credentials.Add(new Uri(userMailUrl), "BASIC", new NetworkCredential(user.Name, user.Password));

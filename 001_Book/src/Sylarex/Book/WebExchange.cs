@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using System.Security;
 using System.Net;
 using System.IO;
 using System.Xml;
@@ -10,11 +11,6 @@ namespace Sylarex.Book
 	/// Let WebDav react with the Microsoft  Exchange server 
 	/// </summary> 
 	public class WebExchange {
-		/// <summary>
-		/// SearchItems, GetItemFieldValue and CreateFolder read m_Session directly, not through
-		/// Session, so a session must be given by a constructor or the setter before they are
-		/// called.
-		/// </summary>
 		private WebDavSession m_Session;
 		private string m_Url;
 		private System.Text.Encoding m_Encode;
@@ -112,21 +108,21 @@ namespace Sylarex.Book
 				bodyHead="xmlns:g=\"DAV:\" xmlns:e=\"http://schemas.microsoft.com/exchange/\" xmlns:mapi=\"http://schemas.microsoft.com/mapi/\" xmlns:mapit=\"http://schemas.microsoft.com/mapi/proptag/\" xmlns:x=\"xml:\" xmlns:cal=\"urn:schemas:calendar:\" xmlns:dt=\"urn:uuid:c2f41010-65b3-11d1-a29f-00aa00c14882/\" xmlns:header=\"urn:schemas:mailheader:\" xmlns:mail=\"urn:schemas:httpmail:\"";
 
 
-				string strBodyTime="<cal:location>"+itemInfo.Location+"</cal:location><cal:dtstart dt:dt=\"dateTime.tz\">"+global::Book.BLL.BookHelper.FormatDate(itemInfo.BeginTime)+"</cal:dtstart><cal:dtend dt:dt=\"dateTime.tz\">"+global::Book.BLL.BookHelper.FormatDate(itemInfo.EndTime)+"</cal:dtend><cal:instancetype dt:dt=\"int\">"+(itemInfo.InstanceType)+"</cal:instancetype><cal:busystatus>"+(itemInfo.BusyStatus)+"</cal:busystatus><cal:meetingstatus> "+(itemInfo.MeetingStatus)+"</cal:meetingstatus><cal:alldayevent dt:dt=\"boolean\">"+( itemInfo.GetBoolInt(itemInfo.IsAllDayEvent))+"</cal:alldayevent><cal:responserequested dt:dt=\"boolean\">"+( itemInfo.GetBoolInt(itemInfo.ResponseRequested))+"</cal:responserequested><cal:reminderoffset dt:dt=\"int\">"+( itemInfo.ReminderOffset)+"</cal:reminderoffset>";
-				string strBodyTo="<header:to>"+(itemInfo.MailToListMust)+"</header:to>";
-				string strBodyDescription="<mail:subject>"+(itemInfo.Subject)+"</mail:subject><mail:htmldescription>"+(itemInfo.HtmlDescription)+"</mail:htmldescription>";
+				string strBodyTime="<cal:location>"+SecurityElement.Escape(itemInfo.Location)+"</cal:location><cal:dtstart dt:dt=\"dateTime.tz\">"+global::Book.BLL.BookHelper.FormatDate(itemInfo.BeginTime)+"</cal:dtstart><cal:dtend dt:dt=\"dateTime.tz\">"+global::Book.BLL.BookHelper.FormatDate(itemInfo.EndTime)+"</cal:dtend><cal:instancetype dt:dt=\"int\">"+(itemInfo.InstanceType)+"</cal:instancetype><cal:busystatus>"+(itemInfo.BusyStatus)+"</cal:busystatus><cal:meetingstatus>"+(itemInfo.MeetingStatus)+"</cal:meetingstatus><cal:alldayevent dt:dt=\"boolean\">"+( itemInfo.GetBoolInt(itemInfo.IsAllDayEvent))+"</cal:alldayevent><cal:responserequested dt:dt=\"boolean\">"+( itemInfo.GetBoolInt(itemInfo.ResponseRequested))+"</cal:responserequested><cal:reminderoffset dt:dt=\"int\">"+( itemInfo.ReminderOffset)+"</cal:reminderoffset>";
+				string strBodyTo="<header:to>"+SecurityElement.Escape(itemInfo.MailToListMust)+"</header:to>";
+				string strBodyDescription="<mail:subject>"+SecurityElement.Escape(itemInfo.Subject)+"</mail:subject><mail:htmldescription>"+SecurityElement.Escape(itemInfo.HtmlDescription)+"</mail:htmldescription>";
 
                 // The content class and message class make the server treat the new resource as an
                 // appointment rather than a plain item.
-                string str = "<?xml version=\"1.0\"?><g:propertyupdate "  + bodyHead + "><g:set><g:prop><g:contentclass>urn:content-classes:appointment</g:contentclass><e:outlookmessageclass>IPM.Appointment</e:outlookmessageclass>" + strBodyDescription + strBodyTime + strBodyTo + "<mapi:finvited dt:dt=\"boolean\">1</mapi:finvited></g:prop></g:set></g:propertyupdate>";
+                string str = "<?xml version=\"1.0\"?><g:propertyupdate "  + bodyHead + "><g:set><g:prop><g:contentclass>urn:content-classes:appointment</g:contentclass><e:outlookmessageclass>IPM.Appointment</e:outlookmessageclass>" + strBodyDescription + strBodyTime + strBodyTo + "<mapi:finvited dt:dt=\"boolean\">"+( itemInfo.GetBoolInt(itemInfo.IsFinvited))+"</mapi:finvited></g:prop></g:set></g:propertyupdate>";
 				postData = Encode.GetBytes(str);
+				objRequest.ContentType = "text/xml";
 				objRequest.ContentLength = postData.Length;
 				// Get the Request's Stream and write  data to strmPost use strmPost.Write(); .
 				strmPost = objRequest.GetRequestStream();
 				strmPost.Write(postData, 0, postData.Length);
 				strmPost.Close();     // if not use this sentnece will not send the information to web server . 
 
-				objRequest.ContentType = "text/xml";    
 				objResponse = (HttpWebResponse)objRequest.GetResponse();
 				strmResponse = objResponse.GetResponseStream();
 				// The body is not read. GetResponse throws a WebException on an error status, so
@@ -138,6 +134,10 @@ namespace Sylarex.Book
 			catch(Exception ex) {
 				// mangle the exception error message to indicate which function is at fault
 				throw new Exception("can't create item " + ex.ToString()) ;
+			}
+			finally {
+				if (strmPost != null) strmPost.Close();
+				if (strmResponse != null) strmResponse.Close();
 			}
 		}
 
@@ -164,11 +164,12 @@ namespace Sylarex.Book
 
 
                 // The username is the only recipient in the to header.
-                string strBodyTo = "<header:to>" + AttendeeName + "</header:to>";
-                string strBodyDescription = "<mail:subject>" + subject + "</mail:subject><mail:htmldescription>【DEMO】" + subject + "</mail:htmldescription>";
+                string strBodyTo = "<header:to>" + SecurityElement.Escape(AttendeeName) + "</header:to>";
+                string strBodyDescription = "<mail:subject>" + SecurityElement.Escape(subject) + "</mail:subject><mail:htmldescription>【DEMO】" + SecurityElement.Escape(subject) + "</mail:htmldescription>";
                 string str = "<?xml version=\"1.0\"?><g:propertyupdate " + bodyHead + "><g:set><g:prop><g:contentclass>urn:content-classes:appointment</g:contentclass><e:outlookmessageclass>IPM.Appointment</e:outlookmessageclass>" + strBodyDescription + strBodyTime + strBodyTo + "<mapi:finvited dt:dt=\"boolean\">1</mapi:finvited></g:prop></g:set></g:propertyupdate>";
               
                 postData = Encode.GetBytes(str);
+                objRequest.ContentType = "text/xml";
                 // This must be the byte count, not str.Length. "【DEMO】" is 6 characters but 10
                 // bytes in UTF-8, because each bracket takes 3 bytes.
                 objRequest.ContentLength = postData.Length;
@@ -176,7 +177,6 @@ namespace Sylarex.Book
                 strmPost = objRequest.GetRequestStream();
                 strmPost.Write(postData, 0, postData.Length);
                 strmPost.Close();     // if not use this sentnece will not send the information to web server . 
-                objRequest.ContentType = "text/xml";    
                 objResponse = (HttpWebResponse)objRequest.GetResponse();
                 strmResponse = objResponse.GetResponseStream();
                 objResponse.Close();
@@ -187,6 +187,11 @@ namespace Sylarex.Book
             {
                 // mangle the exception error message to indicate which function is at fault
                 throw new Exception("can't create item " + ex.ToString());
+            }
+            finally
+            {
+                if (strmPost != null) strmPost.Close();
+                if (strmResponse != null) strmResponse.Close();
             }
         }
 		/// <summary> 
@@ -208,15 +213,15 @@ namespace Sylarex.Book
 			try {
 				objRequest = (HttpWebRequest)WebRequest.Create(Url);
 
-				objRequest.Credentials = m_Session.Credentials ;
+				objRequest.Credentials = Session.Credentials ;
 				objRequest.Method = "SEARCH";
 				postData = Encode.GetBytes(xmlSearchBody);
+				objRequest.ContentType = "text/xml";
 				objRequest.ContentLength = postData.Length;
 				strmPost = objRequest.GetRequestStream();
 				strmPost.Write(postData, 0, postData.Length);
 				strmPost.Close();     // if not use this sentnece will not send the information to web server . 
 
-				objRequest.ContentType = "text/xml";    
 				objResponse = (HttpWebResponse)objRequest.GetResponse();
 				strmResponse = objResponse.GetResponseStream();
 				result=new XmlDocument();
@@ -231,6 +236,10 @@ namespace Sylarex.Book
 			} 
 			catch(Exception ex) {
 				throw new  Exception("Can't get the data" + ex.ToString());
+			}
+			finally {
+				if (strmPost != null) strmPost.Close();
+				if (strmResponse != null) strmResponse.Close();
 			}
 			
 		}
@@ -248,15 +257,15 @@ namespace Sylarex.Book
 			try {
 				objRequest = (HttpWebRequest)WebRequest.Create(Url);
 
-				objRequest.Credentials = m_Session.Credentials ;
+				objRequest.Credentials = Session.Credentials ;
 				objRequest.Method = "PROPFIND";
 				postData = Encode.GetBytes(strBody);
+				objRequest.ContentType = "text/xml";
 				objRequest.ContentLength = postData.Length;
 				strmPost = objRequest.GetRequestStream();
 				strmPost.Write(postData, 0, postData.Length);
 				strmPost.Close();     // if not use this sentnece will not send the information to web server . 
 
-				objRequest.ContentType = "text/xml";    
 				objResponse = (HttpWebResponse)objRequest.GetResponse();
 				strmResponse = objResponse.GetResponseStream();
 				result=new XmlDocument();
@@ -265,11 +274,14 @@ namespace Sylarex.Book
 				strmResponse.Close();
 				objResponse.Close();
 
-				result.Save( @"C:\jjj.xml");
 				return result ;
 			} 
 			catch(Exception ex) {
 				throw new  Exception("Can't get the data" + ex.ToString());
+			}
+			finally {
+				if (strmPost != null) strmPost.Close();
+				if (strmResponse != null) strmResponse.Close();
 			}
 		}
 		
@@ -298,7 +310,7 @@ namespace Sylarex.Book
 		public void CreateFolder(string folderName) {
 			try {
 				objRequest = (HttpWebRequest)WebRequest.Create(Url+"/"+folderName);
-				objRequest.Credentials = m_Session.Credentials ;
+				objRequest.Credentials = Session.Credentials ;
 				objRequest.Method = "MKCOL";
 				objResponse = (HttpWebResponse)objRequest.GetResponse();
 				objResponse.Close();

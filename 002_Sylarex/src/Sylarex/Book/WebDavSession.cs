@@ -40,8 +40,6 @@ namespace Sylarex.Book
         public static WebDavSession GetSession(OLUser user)
 
         {
-            // An empty URL reaches new Uri below, which throws a UriFormatException because Uri
-            // needs an absolute address.
             return GetSession(user, String.Empty);
         }
 
@@ -60,9 +58,13 @@ namespace Sylarex.Book
             WebDavSession aSession = new WebDavSession();
             aSession.UserMailUrl = userMailUrl;
             aSession.Proxy = proxy;
+            if (String.IsNullOrEmpty(userMailUrl))
+            {
+                aSession.Credentials = new System.Net.NetworkCredential(user.Name, user.Password, user.Domain);
+            }
             // An empty domain uses the two-argument credential. A null Domain throws a
             // NullReferenceException here instead.
-            if (user.Domain.Equals(String.Empty))
+            else if (user.Domain.Equals(String.Empty))
             {
                 CredentialCache cred = new System.Net.CredentialCache();
                 // The credential is registered for the Basic scheme and for this URL prefix only,

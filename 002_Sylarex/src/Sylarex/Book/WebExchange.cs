@@ -104,7 +104,7 @@ namespace Sylarex.Book {
 					"<cal:dtend dt:dt=\"dateTime.tz\">" + BookHelper.FormatDate(itemInfo.EndTime) + "</cal:dtend>" +
 					"<cal:instancetype dt:dt=\"int\">" + EscapeXml(itemInfo.InstanceType) + "</cal:instancetype>" +
 					"<cal:busystatus>" + EscapeXml(itemInfo.BusyStatus) + "</cal:busystatus>" +
-					"<cal:meetingstatus> " + EscapeXml(itemInfo.MeetingStatus) + "</cal:meetingstatus>" +
+					"<cal:meetingstatus>" + EscapeXml(itemInfo.MeetingStatus) + "</cal:meetingstatus>" +
 					"<cal:alldayevent dt:dt=\"boolean\">" + itemInfo.GetBoolInt(itemInfo.IsAllDayEvent) + "</cal:alldayevent>" +
 					"<cal:responserequested dt:dt=\"boolean\">" + itemInfo.GetBoolInt(itemInfo.ResponseRequested) + "</cal:responserequested>" +
 					"<cal:reminderoffset dt:dt=\"int\">" + EscapeXml(itemInfo.ReminderOffset) + "</cal:reminderoffset>";
@@ -121,7 +121,7 @@ namespace Sylarex.Book {
 					"<g:contentclass>urn:content-classes:appointment</g:contentclass>" +
 					"<e:outlookmessageclass>IPM.Appointment</e:outlookmessageclass>" +
 					xmlMailDescription + xmlCalendarAttendee + xmlMailAttendee +
-					"<mapi:finvited dt:dt=\"boolean\">1</mapi:finvited>" +
+					"<mapi:finvited dt:dt=\"boolean\">" + itemInfo.GetBoolInt(itemInfo.IsFinvited) + "</mapi:finvited>" +
 					"</g:prop>" +
 					"</g:set>" +
 					"</g:propertyupdate>";
@@ -130,13 +130,11 @@ namespace Sylarex.Book {
 				// count; with UTF-8 a non-ASCII subject makes the byte count larger.
 				bytes = Encode.GetBytes(xmlBody);
 
+				objRequest.ContentType = "text/xml";
 				objRequest.ContentLength = bytes.Length;
 				stream = objRequest.GetRequestStream();
 				stream.Write(bytes, 0, bytes.Length);
 				stream.Close();
-				// ContentType is set after the request stream has been written and closed, unlike
-				// ContentLength, which is set before the stream is opened.
-				objRequest.ContentType = "text/xml";
 				objResponse = (HttpWebResponse)objRequest.GetResponse();
 
 				// The response body is never read; it is closed right after being opened, so the
@@ -148,6 +146,9 @@ namespace Sylarex.Book {
 				// Every failure, including HTTP errors raised by GetResponse, is rethrown as a
 				// plain Exception whose message carries the inner exception's text.
 				throw new Exception("can't create item " + webEx.ToString());
+			} finally {
+				if (stream != null) stream.Close();
+				if (stream2 != null) stream2.Close();
 			}
 		}
 
@@ -198,11 +199,11 @@ namespace Sylarex.Book {
 
 				bytes = Encode.GetBytes(xmlBody);
 
+				objRequest.ContentType = "text/xml";
 				objRequest.ContentLength = bytes.Length;
 				stream = objRequest.GetRequestStream();
 				stream.Write(bytes, 0, bytes.Length);
 				stream.Close();
-				objRequest.ContentType = "text/xml";
 				objResponse = (HttpWebResponse) objRequest.GetResponse();
 
 				stream2 = objResponse.GetResponseStream();
@@ -212,6 +213,11 @@ namespace Sylarex.Book {
 			catch (Exception webEx)
 			{
 				throw new Exception("can't create item "+ webEx.ToString());
+			}
+			finally
+			{
+				if (stream != null) stream.Close();
+				if (stream2 != null) stream2.Close();
 			}
 		}
 
@@ -238,21 +244,18 @@ namespace Sylarex.Book {
 
 			try{
 				objRequest = (HttpWebRequest)WebRequest.Create(Url);
-				// This uses the field directly rather than the Session property, so an instance
-				// built with only a URL has no lazily created session and fails on this line, as
-				// do GetItemFieldValue and CreateFolder.
-				objRequest.Credentials = m_Session.Credentials;
+				objRequest.Credentials = Session.Credentials;
 				// The caller supplies the whole SEARCH body, and it is encoded with Encode as
 				// given.
 				objRequest.Method = "SEARCH";
 
 				bytes = Encode.GetBytes(xmlSearchBody);
+				objRequest.ContentType = "text/xml";
 				objRequest.ContentLength = bytes.Length;
 				reqstream = objRequest.GetRequestStream();
 				//获取请求的流，写入
 				reqstream.Write( bytes,0, bytes.Length);
 				reqstream.Close();
-				objRequest.ContentType = "text/xml";
 				objResponse = (HttpWebResponse) objRequest.GetResponse();
 
 				//获取响应的流，然后加载xml返回
@@ -267,6 +270,9 @@ namespace Sylarex.Book {
 				return doc;
 			} catch (System.Exception webEx){
 				throw new Exception("Can't get the data" + webEx.ToString());
+			} finally {
+				if (reqstream != null) reqstream.Close();
+				if (stream != null) stream.Close();
 			}
 		}
 
@@ -282,16 +288,16 @@ namespace Sylarex.Book {
 			//定义PROPFIND请求
 			try{
 				objRequest = (HttpWebRequest)WebRequest.Create(url);
-				objRequest.Credentials = m_Session.Credentials;
+				objRequest.Credentials = Session.Credentials;
 				objRequest.Method = "PROPFIND";
 
 				//获取xml，写入到请求的流中
 				bytes = Encode.GetBytes(strBody);
+				objRequest.ContentType = "text/xml";
 				objRequest.ContentLength = bytes.Length;
 				reqstream = objRequest.GetRequestStream();
 				reqstream.Write( bytes,0, bytes.Length);
 				reqstream.Close();
-				objRequest.ContentType = "text/xml";
 				objResponse = (HttpWebResponse) objRequest.GetResponse();
 
 				//获取响应，载入并返回xml
@@ -300,10 +306,12 @@ namespace Sylarex.Book {
 				doc.Load (stream);
 				stream.Close();
 				objResponse.Close();
-				doc.Save("C:\\jjj.xml");
 				return doc;
 			} catch (System.Exception webEx){
 				throw new Exception("Can't get the data" + webEx.ToString());
+			} finally {
+				if (reqstream != null) reqstream.Close();
+				if (stream != null) stream.Close();
 			}
 		}
 
@@ -333,7 +341,7 @@ namespace Sylarex.Book {
 			try {
 				//定义MKCOL请求，在指定的目录创建文件夹
 				objRequest = (HttpWebRequest)WebRequest.Create(Url + "/" + folderName);
-				objRequest.Credentials = m_Session.Credentials;
+				objRequest.Credentials = Session.Credentials;
 				objRequest.Method = "MKCOL";
 				objResponse = (HttpWebResponse) objRequest.GetResponse();
 				objResponse.Close();
