@@ -75,7 +75,7 @@ public class JsonHelper
                 {
                     DataColumn dc = new DataColumn();
                     string[] strCell = str.Split(':');
-                    dc.ColumnName = strCell[0].ToString();
+                    dc.ColumnName = strCell[0].Trim().Replace("\"", "");
                     dt.Columns.Add(dc);
                 }
                 dt.AcceptChanges();
@@ -120,7 +120,7 @@ public class JsonHelper
             sb.Append("{");
             for (int j = 0; j < tb.Columns.Count; j++)
             {
-                sb.Append("\"" + hs[j].ToString() + "\":\"" + tb.Rows[i][j].ToString().Replace("\"", "'") + "\",");
+                sb.Append("\"" + hs[j].ToString() + "\":\"" + HttpUtility.JavaScriptStringEncode(tb.Rows[i][j].ToString().Replace("\"", "'")) + "\",");
             }
             sb.Append("\"index\": \"" + (i + 1).ToString() + "\"");
             sb.Append("}");

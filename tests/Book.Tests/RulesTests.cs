@@ -94,11 +94,11 @@ public class RulesTests
         dt.Columns.Add("begintime");
         dt.Columns.Add("intro");
         dt.Rows.Add("09:00", "say \"hi\"");
-        dt.Rows.Add("10:00", "b");
-        Assert.Equal("[{\"begintime\":\"09:00\",\"intro\":\"say 'hi'\",\"index\": \"1\"},{\"begintime\":\"10:00\",\"intro\":\"b\",\"index\": \"2\"}]", JsonHelper.DateTableToJson(dt));
+        dt.Rows.Add("10:00", "b\\c\r\nd");
+        Assert.Equal("[{\"begintime\":\"09:00\",\"intro\":\"say \\u0027hi\\u0027\",\"index\": \"1\"},{\"begintime\":\"10:00\",\"intro\":\"b\\\\c\\r\\nd\",\"index\": \"2\"}]", JsonHelper.DateTableToJson(dt));
         Assert.Equal("", JsonHelper.DateTableToJson(new DataTable()));
 
-        DataTable parsed = JsonHelper.JsonToDataTable("{rooms:[{id:1,name:A},{id:2,name:B}]}");
+        DataTable parsed = JsonHelper.JsonToDataTable("{rooms:[{\"id\": 1, \"name\": \"A\"},{\"id\": 2, \"name\": \"B\"}]}");
         Assert.Equal("rooms", parsed.TableName);
         Assert.Equal(2, parsed.Rows.Count);
         Assert.Equal("B", parsed.Rows[1]["name"]);

@@ -7,7 +7,6 @@ namespace Book.BLL
     public class SchedularHelper 
     {
         public static string key = "myoutlook_";
-        public static string _sql = "";
 
         /// <summary>
         /// 备忘录
@@ -16,30 +15,28 @@ namespace Book.BLL
         /// <returns></returns>
         public static DataSet GetLogData(int uid)
         {
-            _sql = " select * from book_schedular where uid=" + uid;
+            string _sql = " select * from book_schedular where uid=" + uid;
             return (DataSet)Helper.GetSession(key, _sql);
         }
 
         public static DataSet GetLogData(int uid, DateTime dt)
         {
-            key = "mate_" + uid + key;
-
             DateTime fourDaysAgo = dt.AddDays(-4);
             DateTime fourDaysLater = dt.AddDays(4);
-            _sql = " select * from book_schedular where uid=" + uid + " and begintime>='" + fourDaysAgo + "' and endtime<='" + fourDaysLater + "' ";
-            return (DataSet)Helper.GetSession(key, _sql);
+            string _sql = " select * from book_schedular where uid=" + uid + " and begintime>='" + fourDaysAgo + "' and endtime<='" + fourDaysLater + "' ";
+            return (DataSet)Helper.GetSession("mate_" + uid + key, _sql);
         }
 
         public static void DeleteLogData(int id, int uid)
         {
-            _sql = " delete from book_schedular  where id=" + id + " and uid=" + uid;
+            string _sql = " delete from book_schedular  where id=" + id + " and uid=" + uid;
             DBHelper.Instance.ExeNonquery(_sql);
             Helper.RefreshSession(key);
         }
 
         public static void UpdateLogDateData(int id, DateTime start, DateTime end, int uid)
         {
-            _sql = " update book_schedular set begintime='" + start + "' , endtime='" + end + "' where id=" + id + " and uid=" + uid;
+            string _sql = " update book_schedular set begintime='" + start + "' , endtime='" + end + "' where id=" + id + " and uid=" + uid;
             DBHelper.Instance.ExeNonquery(_sql);
             Helper.RefreshSession(key);
         }
@@ -47,7 +44,7 @@ namespace Book.BLL
         public static void UpdateLogContentsData(int id, string contents, int uid)
         {
 
-            _sql = " update book_schedular set title=@title where id=" + id + " and uid=" + uid;
+            string _sql = " update book_schedular set title=@title where id=" + id + " and uid=" + uid;
             SqlParameter[] paras = { new SqlParameter("@title", (object)contents ?? DBNull.Value) };
             DBHelper.Instance.ExeNonquery(_sql, paras);
             Helper.RefreshSession(key);
@@ -55,7 +52,7 @@ namespace Book.BLL
 
         public static void InsertLogData(string name, DateTime starttime, DateTime endtime, int uid)
         {
-            _sql = "insert into book_schedular(title,begintime,endtime,uid) values(@title,'" + starttime + "','" + endtime + "','" + uid + "')";
+            string _sql = "insert into book_schedular(title,begintime,endtime,uid) values(@title,'" + starttime + "','" + endtime + "','" + uid + "')";
             SqlParameter[] paras = { new SqlParameter("@title", (object)name ?? "") };
             DBHelper.Instance.ExeNonquery(_sql, paras);
             Helper.RefreshSession(key);
