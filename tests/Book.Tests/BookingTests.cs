@@ -4,9 +4,12 @@ using System.Data;
 using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Reflection;
 using System.Security.Principal;
+using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Web;
 using System.Web.SessionState;
 using System.Web.UI;
@@ -30,11 +33,11 @@ public class BookingTests
 
     static string Name(string p) { return p + Tag + (++n); }
 
-    static int Cat(string type)
+    static int Cat(string type, string url = null)
     {
         string name = Name(type);
         CategoryHelper.InsertCategory(name, "0", "all roles", type, "0", "0", "0", "0", 10, "0", "0", "u", "p", "d",
-            "http://127.0.0.1:8081/exchange/" + name + "/Calendar/");
+            url ?? "http://127.0.0.1:8081/exchange/" + name + "/Calendar/");
         return Convert.ToInt32(Scalar("select id from book_categories where catname=@p0", name));
     }
 
@@ -53,6 +56,26 @@ public class BookingTests
         s.Post("txt_username=" + u.Item2, "txt_pwd=pw", "Button1=登录");
         return s;
     }
+
+    // A calendar server that finds no items and fails every write and delete.
+    static readonly Lazy<string> Failing = new Lazy<string>(() =>
+    {
+        HttpListener l = new HttpListener();
+        l.Prefixes.Add("http://127.0.0.1:8082/");
+        l.Start();
+        new Thread(() =>
+        {
+            while (true)
+            {
+                HttpListenerContext c = l.GetContext();
+                c.Response.StatusCode = c.Request.HttpMethod == "SEARCH" ? 207 : 500;
+                byte[] b = Encoding.UTF8.GetBytes("<?xml version=\"1.0\"?><a:multistatus xmlns:a=\"DAV:\"/>");
+                c.Response.OutputStream.Write(b, 0, b.Length);
+                c.Response.Close();
+            }
+        }) { IsBackground = true }.Start();
+        return "http://127.0.0.1:8082/exchange/Calendar/";
+    });
 
     static DateTime T(string t) { return t.Length > 5 ? DateTime.Parse(t) : D + TimeSpan.Parse(t); }
 
@@ -142,7 +165,19 @@ public class BookingTests
         r = Add(a, room, T("11:00"), T("10:00"));
         Assert.Equal(new[] { "开始时间必须小于结束时间,请重新选择时间" }, r.Item1);
         Assert.Equal(id, r.Item2);
+        Assert.Equal(new[] { "日期错误" }, new Site { Html = Site.InSite(AddBookClick, a.Item1.ToString(), "txt_startdate=明天")[0] }.Alerts);
         Assert.True(Book(a, room, "10:00", "11:00") > id);
+    }
+
+    [Fact]
+    public void AddBook_CalendarWriteFails_NoBookingOrAppointmentIsKept()
+    {
+        var a = User();
+        int room = Cat("room");
+        var r = Add(a, room, T("09:00"), T("10:00"), Cat("pc", Failing.Value));
+        Assert.Equal(new[] { "系统写入笔记本的Outlook日历失败" }, r.Item1);
+        Assert.Equal(0, r.Item2);
+        Assert.Empty(MOService.GetOutlookCalendar(room, D.AddDays(-1), "x").Rows);
     }
 
     [Fact]
@@ -171,7 +206,8 @@ public class BookingTests
         Assert.Equal(T("13:00"), (DateTime)Col(id, "begintime"));
         Assert.Equal(3, Convert.ToInt32(Col(id, "process")));
         Assert.Equal(new[] { T("13:00") }, Items(room, id));
-        Assert.Equal(1, Convert.ToInt32(Scalar("select count(*) from book_schedular where meetingid=@p0 and uid=@p1 and begintime=@p2", id, b.Item1, T("13:00"))));
+        Assert.Equal(1, Convert.ToInt32(Scalar("select count(*) from book_schedular where meetingid=@p0 and uid=@p1 and begintime=@p2 and title=@p3", id, b.Item1, T("13:00"),
+            "研发部(123) 联系人" + a.Item2 + " 预定了会议室邀请您参加:主题" + a.Item2)));
 
         // moving to another room takes the item out of the old room's calendar
         s.Get("Book/Editbook.aspx?id=" + id);
@@ -179,6 +215,12 @@ public class BookingTests
         Assert.Contains("更新成功", s.Alerts);
         Assert.Empty(Items(room, id));
         Assert.Equal(new[] { T("13:00") }, Items(room2, id));
+
+        // the booking's room is no longer listed, so none is chosen
+        Scalar("update book_categories set cattype='gone' where id=@p0", room2);
+        s.Get("Book/Editbook.aspx?id=" + id);
+        s.Post("btn_submit=x");
+        Assert.Contains("请选择会议室", s.Alerts);
     }
 
     [Fact]
@@ -205,6 +247,14 @@ public class BookingTests
         Assert.Equal(4, Convert.ToInt32(Col(id2, "process")));
         Assert.Empty(Items(room, id2));
         Assert.True(Book(b, room, "09:00", "11:00") > 0);
+
+        // the calendar server fails the delete
+        int id3 = Book(a, room = Cat("room"), "09:00", "10:00");
+        Scalar("update book_categories set url=@p0 where id=@p1", Failing.Value, room);
+        s.Get("Book/Delete.aspx?id=" + id3);
+        s.Post("Button1=x");
+        Assert.Contains("操作失败", s.Alerts);
+        Assert.DoesNotContain("操作成功", s.Alerts);
     }
 
     [Fact]
@@ -279,6 +329,9 @@ public class BookingTests
         s.Get("Book/Search.aspx");
         s.Post("txt_id=" + idb, "Button3=x");
         Assert.Equal(new[] { idb.ToString() }, Regex.Matches(s.Html, "Details.aspx\\?id=(\\d+)\"").Cast<Match>().Select(m => m.Groups[1].Value));
+        s.Post("txt_id=abc", "Button3=x");
+        Assert.Equal(200, s.Status);
+        Assert.DoesNotContain("Details.aspx?id=", s.Html);
         string d = D.ToString("yyyy-MM-dd");
         s.Post("txt_id=", "username=" + a.Item2, Box(s, room), "txt_startdate=" + d, "txt_enddate=" + d, "Button3=x");
         Assert.Equal(new[] { id.ToString() }, Regex.Matches(s.Html, "Details.aspx\\?id=(\\d+)\"").Cast<Match>().Select(m => m.Groups[1].Value));

@@ -90,12 +90,12 @@ public class CalendarTests
     {
         string t = Tag();
         int a = Room("va" + t), b = Room("vb" + t);
-        Appoint(a, 1, "ma" + t, DateTime.Today.AddDays(1).AddHours(9));
+        Appoint(a, 1, "ma" + t + " <i>", DateTime.Today.AddDays(1).AddHours(9));
         Appoint(b, 1, "mb" + t, DateTime.Today.AddHours(14));
         Site s = new Site();
         AllRooms(() => s.Get("Book/viewcalendar.aspx"));
         string pa = Part(s.Html, "<b>va" + t + "</b>", "class=titles");
-        Assert.Contains("href=details.aspx?id=1 style='color:#ffffff'>ma" + t + "</a>", pa);
+        Assert.Contains("href=details.aspx?id=1 style='color:#ffffff'>ma" + t + " &lt;i&gt;</a>", pa);
         Assert.DoesNotContain("mb" + t, pa);
         Assert.Contains("mb" + t, Part(s.Html, "<b>vb" + t + "</b>", "class=titles"));
         AllRooms(() => s.Post("ddl_meetingroom=" + b, "Button1=查看"));
@@ -113,6 +113,7 @@ public class CalendarTests
         Appoint(a, 2, "next" + t, tomorrow.AddHours(9));
         Appoint(b, 1, "mb" + t, DateTime.Today.AddHours(15));
         Appoint(b, 2, "late" + t, DateTime.Today.AddHours(20));
+        Appoint(b, 3, "old" + t, DateTime.Today.AddDays(-2).AddHours(9));
         Site s = new Site();
         AllRooms(() => s.Get("Book/Viewtoday.aspx"));
         string ra = Part(s.Html, ">ta" + t + "</th>", "rowheader"), rb = Part(s.Html, ">tb" + t + "</th>", "rowheader");
@@ -123,6 +124,8 @@ public class CalendarTests
         AllRooms(() => s.Postback("ctl00$cont_form$DayPilotScheduler1", "Command|navigate|" + S(tomorrow) + "|" + S(tomorrow.AddDays(1))));
         Assert.Contains("next" + t, Part(s.Html, ">ta" + t + "</th>", "rowheader"));
         Assert.DoesNotContain("ma" + t, s.Html);
+        AllRooms(() => s.Postback("ctl00$cont_form$DayPilotScheduler1", "Command|navigate|" + S(DateTime.Today.AddDays(-2)) + "|" + S(DateTime.Today.AddDays(-1))));
+        Assert.Contains("old" + t, Part(s.Html, ">tb" + t + "</th>", "rowheader"));
     }
 
     [Fact]
@@ -234,7 +237,7 @@ public class CalendarTests
         Assert.Contains("value=\"cc" + t + "a@t.example\"", s.Html);
         Assert.Contains("value=\"cc" + t + "b@t.example\"", s.Html);
         Assert.DoesNotContain("zz" + t, s.Html);
-        s.Get("Book/popup.aspx?docid=getElementById('CC')");
+        s.Get("Book/popup.aspx?docid=CC");
         Assert.Contains("zz" + t, s.Html);
         s.Post("txtAD=cc" + t, "Search=查找");
         Assert.Contains("<option value=\"cc" + t + "b@t.example\">", s.Html);
@@ -251,7 +254,7 @@ public class CalendarTests
         Site s = new Site();
         s.Get("Book/upload.aspx");
         s.PostFile("f", "logo.png", png.ToArray(), "Button1=上传");
-        Match m = Regex.Match(s.Html, @"getElementById\('ctl00_cont_form_txt_logo'\)\.value='(~/uploads/\d{14}\.png)'; window\.close\(\);");
+        Match m = Regex.Match(s.Html, @"getElementById\('ctl00_cont_form_txt_logo'\)\.value='(~/uploads/\d{14}[0-9a-f]{32}\.png)'; window\.close\(\);");
         Assert.True(m.Success, s.Html);
         string path = m.Groups[1].Value;
         Assert.Equal(1, Int("select count(*) from logos where logopath=@p0", path));

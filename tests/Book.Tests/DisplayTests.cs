@@ -200,6 +200,13 @@ public class DisplayTests : IDisposable
             Assert.Contains("周会" + tag, s.Get("Wap/search.aspx"));
             Assert.Contains("\"bookid\":\"" + cur + "\"", s.Get("GetAjaxCurrentBook.aspx"));
             Assert.Equal(new[] { "now" + tag }, Intros(s.Get("GetAjaxBookList.aspx")));
+            // an address that no room is registered with
+            Sql("update book_categories set ip='' where id=@id", "@id", r);
+            foreach (string page in new[] { "Book/Outlook.aspx", "GetAjaxCurrentBook.aspx", "GetAjaxBookList.aspx" })
+            {
+                s.Get(page);
+                Assert.Equal(200, s.Status);
+            }
         }
         finally
         {

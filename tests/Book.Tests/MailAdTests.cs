@@ -167,7 +167,7 @@ public class MailAdTests
             s.Get("Book/popup.aspx?docid=CC");
             Assert.Contains("zhangsan@example.com", s.Html);
             s.Post("BhMover1=zhangsan@example.com,lisi@example.com", "Close=x");
-            Assert.Contains("document.CC.value+',zhangsan@example.com,lisi@example.com,'", s.Html);
+            Assert.Contains("document.getElementById('CC').value+',zhangsan@example.com,lisi@example.com,'", s.Html);
 
             s.Get("MyProfile.aspx");
             Assert.Contains("value=\"" + u.Item2 + "\"", s.Html);

@@ -50,7 +50,7 @@ namespace Book
             if (string.IsNullOrEmpty(Request["roomid"]))
             {
                 iploc = Request.UserHostAddress;
-                id = DBHelper.Instance.ExeScalar(" select id from book_categories where ip='" + (iploc ?? "").Replace("'", "''") + "'").ToString();
+                id = (DBHelper.Instance.ExeScalar(" select id from book_categories where ip='" + (iploc ?? "").Replace("'", "''") + "'") ?? "0").ToString();
             }
             else
             {

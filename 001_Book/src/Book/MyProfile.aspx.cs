@@ -16,47 +16,44 @@ namespace Book
     {
         protected void Page_Load(object sender, EventArgs e)
         {
+            if (UserHelper.GetUserId <= 0)
+            {
+                Response.Redirect("login.aspx");
+            }
+
             if (!this.Page.IsPostBack)
             {
-                if (UserHelper.GetUserId <= 0)
-                {
-                    Response.Redirect("login.aspx");
-                }
+                DataTable dt = UsersHelper.GetUserInfoById(UserHelper.GetUserId);
 
-                if (!this.Page.IsPostBack)
+                if (dt.Rows.Count > 0)
                 {
-                    DataTable dt = UsersHelper.GetUserInfoById(UserHelper.GetUserId);
 
-                    if (dt.Rows.Count > 0)
+                    DataRow dr = dt.Rows[0];
+                    username.Text = dr["username"].ToString();
+                    email.Text = dr["email"].ToString();
+                    txt_department.Text = dr["department"].ToString();
+                    txt_displayname.Text = dr["displayname"].ToString();
+                    tel.Text = dr["tel"].ToString();
+                    fax.Text = dr["fax"].ToString();
+                    office.Text = dr["office"].ToString();
+                    txt_title.Text = dr["title"].ToString();
+                    txt_staffcode.Text = dr["staffcode"].ToString();
+                    image_small.Text = dr["avtor"].ToString();
+                    txt_intro.Text = dr["intro"].ToString();
+                    cb_issec.Checked = dr["issec"].ToString() == "1" ? true : false;
+                    cb_ismgr.Checked = dr["ismgr"].ToString() == "1" ? true : false;
+                    cb_isstaff.Checked = dr["isstaff"].ToString() == "1" ? true : false;
+                    try
                     {
-
-                        DataRow dr = dt.Rows[0];
-                        username.Text = dr["username"].ToString();
-                        email.Text = dr["email"].ToString();
-                        txt_department.Text = dr["department"].ToString();
-                        txt_displayname.Text = dr["displayname"].ToString();
-                        tel.Text = dr["tel"].ToString();
-                        fax.Text = dr["fax"].ToString();
-                        office.Text = dr["office"].ToString();
-                        txt_title.Text = dr["title"].ToString();
-                        txt_staffcode.Text = dr["staffcode"].ToString();
-                        image_small.Text = dr["avtor"].ToString();
-                        txt_intro.Text = dr["intro"].ToString();
-                        cb_issec.Checked = dr["issec"].ToString() == "1" ? true : false;
-                        cb_ismgr.Checked = dr["ismgr"].ToString() == "1" ? true : false;
-                        cb_isstaff.Checked = dr["isstaff"].ToString() == "1" ? true : false;
-                        try
-                        {
-                            ddl_sex.Items.FindByValue(dr["sex"].ToString()).Selected = true;
-                        }
-                        catch
-                        {
-
-                        }
+                        ddl_sex.Items.FindByValue(dr["sex"].ToString()).Selected = true;
+                    }
+                    catch
+                    {
 
                     }
 
                 }
+
             }
         }
         //save
@@ -74,7 +71,7 @@ namespace Book
             }
             else
             {
-                UsersHelper.UpdateUser(UserHelper.GetUserId, username.Text, password.Text, email.Text, txt_department.Text, txt_displayname.Text, tel.Text, fax.Text, office.Text, txt_title.Text, txt_staffcode.Text, image_small.Text, ddl_sex.SelectedItem.Value, txt_intro.Text);
+                UsersHelper.UpdateUser(UserHelper.GetUserId, username.Text, password.Text, email.Text, txt_department.Text, txt_displayname.Text, tel.Text, fax.Text, office.Text, txt_title.Text, txt_staffcode.Text, image_small.Text, ddl_sex.SelectedItem.Value, txt_intro.Text, ismgr, issec, isstaff);
                 Helper.Result(this, "更新成功");
             }
 

@@ -53,7 +53,7 @@ namespace Book
                  );
             if (res > 0)
             {
-                Response.Redirect(FormsAuthentication.GetRedirectUrl(res.ToString(), true));
+                Response.Redirect(FormsAuthentication.GetRedirectUrl(res.ToString(), true), false);
                 Helper.Refresh("users_users_");
                 Helper.Result(this, "注册成功", "default.aspx");
             }

@@ -61,9 +61,11 @@ namespace Book.Admin
                 orderid = "0";
             }
             string checkBoxList = Helper.GetCheckBoxList(this.cbl_role);
+            int num;
+            int.TryParse(this.txt_num.Text, out num);
             if (this.ddl_cattype.SelectedItem.Value == "room")
             {
-                CategoryHelper.InsertCategory(catname, orderid, checkBoxList, selectedValue, this.cb_hasprojector.Checked ? "1" : "0", this.cb_haspc.Checked ? "1" : "0", this.cb_hastc.Checked ? "1" : "0", this.cb_hasvtc.Checked ? "1" : "0", (this.txt_num.Text == "") ? 0 : int.Parse(this.txt_num.Text), this.cb_prev1.Checked ? "1" : "0", this.cb_prev2.Checked ? "1" : "0", username, password, domain, url);
+                CategoryHelper.InsertCategory(catname, orderid, checkBoxList, selectedValue, this.cb_hasprojector.Checked ? "1" : "0", this.cb_haspc.Checked ? "1" : "0", this.cb_hastc.Checked ? "1" : "0", this.cb_hasvtc.Checked ? "1" : "0", num, this.cb_prev1.Checked ? "1" : "0", this.cb_prev2.Checked ? "1" : "0", username, password, domain, url);
             }
             else
             {

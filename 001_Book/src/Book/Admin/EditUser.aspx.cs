@@ -109,7 +109,7 @@ namespace Book.Admin
                 Helper.Result(this, "AD模式下，请联系管理员到Windows Server上修改");
                 return;
             }
-            UsersHelper.UpdateUser(uid, username.Text, password.Text, email.Text,txt_department.Text , txt_displayname.Text , tel.Text, fax.Text, office.Text, txt_title.Text, txt_staffcode.Text, image_small.Text, ddl_sex.SelectedItem.Value, txt_intro.Text);
+            UsersHelper.UpdateUser(uid, username.Text, password.Text, email.Text,txt_department.Text , txt_displayname.Text , tel.Text, fax.Text, office.Text, txt_title.Text, txt_staffcode.Text, image_small.Text, ddl_sex.SelectedItem.Value, txt_intro.Text, ismgr, issec, isstaff);
             Helper.Result(this, "更新成功");
            
         }

@@ -28,23 +28,29 @@ namespace Book.Admin
             }
             commandText = commandText + " group by catname";
             SqlDataReader reader = DBHelper.Instance.ExeDataReader(commandText);
-            this.Chart1.Series["Series1"].Points.DataBindXY(reader, "catname", reader, "count");
-            string selectedValue = this.rbl_charttype.SelectedItem.Value;
-            switch (selectedValue)
+            try
             {
-                case "column":
-                    this.Chart1.Series["Series1"].ChartType = SeriesChartType.Column;
-                    break;
-                case "pie":
-                    this.Chart1.Series["Series1"].ChartType = SeriesChartType.Pie;
-                    this.Chart1.Series[0].Label = "#PERCENT";
-                    this.Chart1.Series[0].LegendText = "#AXISLABEL";
-                    break;
-                case "line":
-                    this.Chart1.Series["Series1"].ChartType = SeriesChartType.Line;
-                    break;
+                this.Chart1.Series["Series1"].Points.DataBindXY(reader, "catname", reader, "count");
+                string selectedValue = this.rbl_charttype.SelectedItem.Value;
+                switch (selectedValue)
+                {
+                    case "column":
+                        this.Chart1.Series["Series1"].ChartType = SeriesChartType.Column;
+                        break;
+                    case "pie":
+                        this.Chart1.Series["Series1"].ChartType = SeriesChartType.Pie;
+                        this.Chart1.Series[0].Label = "#PERCENT";
+                        this.Chart1.Series[0].LegendText = "#AXISLABEL";
+                        break;
+                    case "line":
+                        this.Chart1.Series["Series1"].ChartType = SeriesChartType.Line;
+                        break;
+                }
             }
-            reader.Close();
+            finally
+            {
+                reader.Close();
+            }
         }
 
         protected void Page_Load(object sender, EventArgs e)

@@ -35,7 +35,7 @@ namespace Book.Admin
 
         protected void dl_room_SelectedIndexChanged(object sender, EventArgs e)
         {
-            DataSet ds = DBHelper.Instance.ExeDataSet(" select * from book_categories where id=" + this.dl_room.SelectedItem.Value);
+            DataSet ds = DBHelper.Instance.ExeDataSet(" select * from book_categories where id=@id", new SqlParameter[] { new SqlParameter("@id", this.dl_room.SelectedItem.Value) });
              this.txt_flash.Text = ds.Tables[0].Rows[0]["flash"].ToString();
         }
 
@@ -49,7 +49,7 @@ namespace Book.Admin
                     Helper.Result(this, "请上传图片文件");
                     return;
                 }
-                string newFileName = DateTime.Now.ToString("yyyyMMddHHmmss") + fileExt;
+                string newFileName = DateTime.Now.ToString("yyyyMMddHHmmss") + Guid.NewGuid().ToString("N") + fileExt;
                 string savePath = "~/uploads/";
                 string sleft = System.Web.HttpContext.Current.Server.MapPath(savePath);
                 if (!Directory.Exists(sleft))

@@ -102,16 +102,18 @@ values(@username,@password,@displayname,@office,@fax,@tel,@email,@department,@av
         /// An empty password keeps the old one.
         /// </summary>
         public static void UpdateUser(int uid, string username, string password, string email, string department, string displayname,
-            string tel, string fax, string office, string title, string staffcode, string avtor, string sex, string intro)
+            string tel, string fax, string office, string title, string staffcode, string avtor, string sex, string intro,
+            string ismgr, string issec, string isstaff)
         {
             SqlParameter[] paras = {
                 new SqlParameter("@uid", uid), new SqlParameter("@password", password ?? ""), new SqlParameter("@email", email),
                 new SqlParameter("@department", department), new SqlParameter("@displayname", displayname),
                 new SqlParameter("@tel", tel), new SqlParameter("@fax", fax), new SqlParameter("@office", office),
                 new SqlParameter("@title", title), new SqlParameter("@staffcode", staffcode), new SqlParameter("@avtor", avtor),
-                new SqlParameter("@sex", sex), new SqlParameter("@intro", intro) };
+                new SqlParameter("@sex", sex), new SqlParameter("@intro", intro), new SqlParameter("@ismgr", int.Parse(ismgr)),
+                new SqlParameter("@issec", int.Parse(issec)), new SqlParameter("@isstaff", int.Parse(isstaff)) };
             DBHelper.Instance.ExeNonquery(@"update users_users set email=@email,department=@department,displayname=@displayname,tel=@tel,fax=@fax,
-office=@office,title=@title,staffcode=@staffcode,avtor=@avtor,sex=@sex,intro=@intro where uid=@uid", paras);
+office=@office,title=@title,staffcode=@staffcode,avtor=@avtor,sex=@sex,intro=@intro,ismgr=@ismgr,issec=@issec,isstaff=@isstaff where uid=@uid", paras);
             if (!string.IsNullOrEmpty(password))
             {
                 DBHelper.Instance.ExeNonquery("update users_users set password=@password where uid=@uid",

@@ -31,7 +31,7 @@
  <a href="LogoList.aspx" onclick="window.open(this.href,'logo','width=600,height=400');return false;">选择</a></asp:Panel>
 特殊要求 <asp:TextBox ID="txt_specialrequire" runat="server" TextMode="MultiLine" /><br />
 <div id="div_email" runat="server">抄送 <asp:TextBox ID="CC" runat="server" Width="400" />
- <a href="popup.aspx?docid=getElementById('ctl00_cont_form_CC')" onclick="window.open(this.href,'cc','width=600,height=500');return false;">选择用户</a></div>
+ <a href="popup.aspx?docid=ctl00_cont_form_CC" onclick="window.open(this.href,'cc','width=600,height=500');return false;">选择用户</a></div>
 <asp:Button ID="btn_submit" runat="server" Text="提交申请" OnClick="Button1_Click" />
 <asp:ValidationSummary ID="ValidationSummary1" runat="server" ShowMessageBox="true" ShowSummary="false" />
 </asp:Content>

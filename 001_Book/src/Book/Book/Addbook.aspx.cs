@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Data.SqlClient;
 using DotnetControl;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -202,12 +203,11 @@ namespace Book.Book
             string checkdate = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
             int appoint_id = 0;
 
-            DateTime startdate = DateTime.Parse(txt_startdate.Text);
-
             DateTime starttime;
             DateTime endtime;
             try
             {
+                DateTime startdate = DateTime.Parse(txt_startdate.Text);
                 starttime = Convert.ToDateTime(txt_startdate.Text + " " + ddl_starttime.SelectedValue); //开始时间
                 endtime = Convert.ToDateTime(txt_startdate.Text + " " + ddl_endtime.SelectedValue); //结束时间
             }
@@ -275,7 +275,7 @@ namespace Book.Book
             cValue2 = Helper.GetCheckBoxList(cb_other2);
 
             object st_result = Booklisthelper.InsertBooklist(UserHelper.GetUserName, System.DateTime.Parse(txt_startdate.Text).ToString("yyyy-MM-dd"), s_start, s_end, txt_contactname.Text, txt_contactdept.Text, txt_contacttel.Text, txt_contactemail.Text, txt_numbers.Text, txt_intro.Text, text, roomid, laptype, laptypeid, projtype, projtypeid, cValue1, cValue2, CC.Text, txt_specialrequire.Text, BookProcess.Normal, UserHelper.GetUserId,txt_welcomemessage.Text,ddl_fontsize.SelectedItem.Value,ddl_fontfamily.SelectedItem.Value,ddl_fontcolor.SelectedItem.Value,txt_logo.Text);
-            object re = DBHelper.Instance.ExeScalar(" select max(id) from book_booklist");
+            object re = st_result;
             if (re != null && re != DBNull.Value)
             {
                 appoint_id = int.Parse(re.ToString());
@@ -295,7 +295,8 @@ namespace Book.Book
             }
             catch (Exception ex)
             {
-                BookHelper.InsertLog("error", ex.ToString());
+                BookHelper.InsertLog(ex.ToString(), "error");
+                DBHelper.Instance.ExeNonquery("delete from book_booklist where id=@id", new SqlParameter[] { new SqlParameter("@id", appoint_id) });
                 Helper.Result(this.Page, "系统写入会议室的Outlook日历失败"); return;
             }
 
@@ -309,7 +310,9 @@ namespace Book.Book
                     }
                     catch (Exception ex)
                     {
-                        BookHelper.InsertLog("error", ex.ToString());
+                        BookHelper.InsertLog(ex.ToString(), "error");
+                        try { MOService.DeleteCalendar(appoint_id); } catch { }
+                        DBHelper.Instance.ExeNonquery("delete from book_booklist where id=@id", new SqlParameter[] { new SqlParameter("@id", appoint_id) });
                         Helper.Result(this.Page, "系统写入笔记本的Outlook日历失败"); return;
                     }
                 }
@@ -325,7 +328,9 @@ namespace Book.Book
                     }
                     catch (Exception ex)
                     {
-                        BookHelper.InsertLog("error", ex.ToString());
+                        BookHelper.InsertLog(ex.ToString(), "error");
+                        try { MOService.DeleteCalendar(appoint_id); } catch { }
+                        DBHelper.Instance.ExeNonquery("delete from book_booklist where id=@id", new SqlParameter[] { new SqlParameter("@id", appoint_id) });
                         Helper.Result(this.Page, "系统写入投影仪的Outlook日历失败"); return;
                     }
                 }

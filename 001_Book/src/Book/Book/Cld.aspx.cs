@@ -66,7 +66,8 @@ namespace Book.Book
                 dpl_day.StartDate = DateTime.Now;
             else
             {
-                dpl_day.StartDate = DateTime.Parse(this.TextBox1.Value);
+                DateTime start;
+                dpl_day.StartDate = DateTime.TryParse(this.TextBox1.Value, out start) ? start : DateTime.Now;
             }
             Bind();
         }

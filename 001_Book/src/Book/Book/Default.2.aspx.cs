@@ -290,6 +290,11 @@ namespace Book.Book
 
             else
             {
+                if (rbl_room.SelectedItem == null)
+                {
+                    Helper.Result(this, "请选择会议室");
+                    return;
+                }
                 DataTable dttable = MOService.GetOutlookCalendar(int.Parse(rbl_room.SelectedItem.Value), startdate.AddDays(-1), "000-0000");
                  roomvalue = rbl_room.SelectedItem.Value;
                  roomname = rbl_room.SelectedItem.Text;
@@ -356,7 +361,7 @@ namespace Book.Book
                     }
                     catch (Exception e)
                     {
-                        BookHelper.InsertLog("error", e.ToString());
+                        BookHelper.InsertLog(e.ToString(), "error");
                         Helper.Result(this, "系统写入会议室的Outlook日历失败");
                         return;
                     }
@@ -370,7 +375,7 @@ namespace Book.Book
                             }
                             catch (Exception e)
                             {
-                                BookHelper.InsertLog("error", e.ToString());
+                                BookHelper.InsertLog(e.ToString(), "error");
                                   Helper.Result(this, "系统写入笔记本的Outlook日历失败");
                                  return;
                             }
@@ -386,7 +391,7 @@ namespace Book.Book
                             }
                             catch (Exception e)
                             {
-                                BookHelper.InsertLog("error", e.ToString());
+                                BookHelper.InsertLog(e.ToString(), "error");
                                  Helper.Result(this, "系统写入投影仪的Outlook日历失败");
                                 return;
                             }
@@ -403,28 +408,34 @@ namespace Book.Book
                         SqlCommand cmd = new SqlCommand();
                         cmd.Connection = conn;
                         conn.Open();
-                        foreach (string s in cclist)
+                        try
                         {
-                            if (!string.IsNullOrEmpty(s))
+                            foreach (string s in cclist)
                             {
-                                cmd.CommandText = "select top 1 uid from users_users  where email=@email";
-                                cmd.Parameters.Clear();
-                                cmd.Parameters.AddWithValue("@email", s);
-                                object obj = cmd.ExecuteScalar();
-                                if (obj != null)
+                                if (!string.IsNullOrEmpty(s))
                                 {
-                                    cmd.CommandText = "   insert into book_schedular (begintime,endtime,uid,title,meetingid) values(@begintime , @endtime , @uid ,@title , @meetingid )";
-                                    cmd.Parameters.AddWithValue("@begintime", startdate);
-                                    cmd.Parameters.AddWithValue("@endtime", enddate);
-                                    cmd.Parameters.AddWithValue("@uid", obj);
-                                    cmd.Parameters.AddWithValue("@title", txt_contactdept.Text + "(" + txt_contacttel.Text + ") " + txt_contactdept.Text + " 预定了会议室邀请您参加:" + txt_intro.Text);
-                                    cmd.Parameters.AddWithValue("@meetingid", id);
-                                    cmd.ExecuteNonQuery();
-                                }
+                                    cmd.CommandText = "select top 1 uid from users_users  where email=@email";
+                                    cmd.Parameters.Clear();
+                                    cmd.Parameters.AddWithValue("@email", s);
+                                    object obj = cmd.ExecuteScalar();
+                                    if (obj != null)
+                                    {
+                                        cmd.CommandText = "   insert into book_schedular (begintime,endtime,uid,title,meetingid) values(@begintime , @endtime , @uid ,@title , @meetingid )";
+                                        cmd.Parameters.AddWithValue("@begintime", startdate);
+                                        cmd.Parameters.AddWithValue("@endtime", enddate);
+                                        cmd.Parameters.AddWithValue("@uid", obj);
+                                        cmd.Parameters.AddWithValue("@title", txt_contactdept.Text + "(" + txt_contacttel.Text + ") " + txt_contactname.Text + " 预定了会议室邀请您参加:" + txt_intro.Text);
+                                        cmd.Parameters.AddWithValue("@meetingid", id);
+                                        cmd.ExecuteNonQuery();
+                                    }
 
+                                }
                             }
                         }
-                        conn.Close();
+                        finally
+                        {
+                            conn.Close();
+                        }
 
                     }
 

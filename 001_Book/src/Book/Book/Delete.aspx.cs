@@ -103,7 +103,8 @@ namespace Book.Book
             }
             catch
             {
-
+                Helper.Result(this, "操作失败");
+                return;
             }
 
             if (Helper.GetWebconfig("issendmail") == "1")

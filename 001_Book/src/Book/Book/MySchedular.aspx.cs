@@ -116,6 +116,7 @@ namespace Book.Book
         protected void DayPilotCalendar1_Refresh(object sender, DayPilot.Web.Ui.Events.RefreshEventArgs e)
         {
             DayPilotCalendar1.StartDate = Week.FirstDayOfWeek(e.StartDate); //星期为日历首天
+            DayPilotCalendar1.DataSource = SchedularHelper.GetLogData(uid).Tables[0];
             DayPilotCalendar1.DataBind();
             DayPilotCalendar1.Update(DayPilot.Web.Ui.Enums.CallBackUpdateType.Full);
         }
@@ -123,6 +124,7 @@ namespace Book.Book
         //用户小日历改变
         protected void DayPilotNavigator1_VisibleRangeChanged(object sender, EventArgs e)
         {
+            DayPilotNavigator1.DataSource = SchedularHelper.GetLogData(uid).Tables[0];
             DayPilotNavigator1.DataBind();
         }
 

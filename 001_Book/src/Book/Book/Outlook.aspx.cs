@@ -17,7 +17,7 @@ namespace Book.Book
             if (string.IsNullOrEmpty(this.Request["roomid"]))
             {
                 this.ip = base.Request.UserHostAddress;
-                this.roomid = DBHelper.Instance.ExeScalar(" select id from book_categories where ip='" + this.ip.Replace("'", "''") + "'").ToString();
+                this.roomid = (DBHelper.Instance.ExeScalar(" select id from book_categories where ip='" + this.ip.Replace("'", "''") + "'") ?? "0").ToString();
             }
             else
             {

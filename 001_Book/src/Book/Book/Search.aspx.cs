@@ -45,7 +45,9 @@ namespace Book.Book
             }
             else
             {
-                str = str + " and id=" + int.Parse(id);
+                int n;
+                int.TryParse(id, out n);
+                str = str + " and id=" + n;
             }
             if (string.IsNullOrEmpty(user))
             {

@@ -44,9 +44,8 @@ namespace Book.Book
             DataView dv = dt.DefaultView;
             foreach (DataRow dr in dt.Rows)
             {
-                // Every room is read starting one day before now. Merge appends all rooms into one
-                // table.
-                DataTable dttmp = MOService.GetOutlookCalendar(int.Parse(dr["id"].ToString()), DateTime.Now.AddDays(-1), "room");
+                // Every room is read from the start date on. Merge appends all rooms into one table.
+                DataTable dttmp = MOService.GetOutlookCalendar(int.Parse(dr["id"].ToString()), start, "room");
                 dttmp.PrimaryKey = null; // every room numbers its rows from 1: append instead of merging on id
                 table.Merge(dttmp);
             }
@@ -80,6 +79,7 @@ namespace Book.Book
             {
                 case "navigate":
                     DayPilotScheduler1.StartDate = (DateTime)e.Data["start"];
+                    DayPilotScheduler1.DataSource = GetData(DayPilotScheduler1.StartDate, DayPilotScheduler1.Days);
                     DayPilotScheduler1.DataBind();
                     // Full redraws the whole scheduler after the move to the new start date.
                     DayPilotScheduler1.Update(DayPilot.Web.Ui.Enums.CallBackUpdateType.Full);

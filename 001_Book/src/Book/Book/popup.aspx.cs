@@ -35,8 +35,9 @@ namespace Book.Book
             {
                 strMemberId += table.Value + ",";
             }
-            string _js = "<script language=javascript>window.opener.document." + Request.QueryString["docid"] + ".value=window.opener.document." +
-           Request.QueryString["docid"] + ".value+'," + strMemberId + "';window.close();</script>";
+            string docid = "getElementById('" + HttpUtility.JavaScriptStringEncode(Request.QueryString["docid"]) + "')";
+            string _js = "<script language=javascript>window.opener.document." + docid + ".value=window.opener.document." +
+           docid + ".value+'," + HttpUtility.JavaScriptStringEncode(strMemberId) + "';window.close();</script>";
             this.Page.RegisterStartupScript("returnvalue", _js);
         }
 

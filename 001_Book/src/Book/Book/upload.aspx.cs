@@ -30,7 +30,7 @@ namespace Book.Book
                     Helper.Result(this, "请上传图片文件");
                     return;
                 }
-                string newFileName = DateTime.Now.ToString("yyyyMMddHHmmss") + fileExt;
+                string newFileName = DateTime.Now.ToString("yyyyMMddHHmmss") + Guid.NewGuid().ToString("N") + fileExt;
                 string savePath = "~/uploads/";
                 string sleft = System.Web.HttpContext.Current.Server.MapPath(savePath);
                 if (!Directory.Exists(sleft))

@@ -78,7 +78,7 @@ namespace Book.Book
 
         protected void dpc_BeforeEventRender(object sender, BeforeEventRenderEventArgs e)
         {
-            e.InnerHTML = "<a target=_blank href=details.aspx?id=" + e.Value + " style='color:#ffffff'>" + e.Text + "</a>";
+            e.InnerHTML = "<a target=_blank href=details.aspx?id=" + e.Value + " style='color:#ffffff'>" + HttpUtility.HtmlEncode(e.Text) + "</a>";
         }
     }
 }

@@ -120,7 +120,7 @@ namespace Worklog.Settings
                 // Clears the remembered parent, since it may have been the department just
                 // removed.
                 Session["parentid"] = null;
-                Helper.Result(this, "操作成功", "dept.aspx?types=" + Request.QueryString["types"]);
+                Helper.Result(this, "操作成功", "deptmgr.aspx?types=" + Request.QueryString["types"]);
             }
         }
 
