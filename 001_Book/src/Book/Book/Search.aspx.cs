@@ -65,21 +65,22 @@ namespace Book.Book
             {
                 str = str + " and roomid in (" + places + ") ";
             }
-            if (string.IsNullOrEmpty(this.txt_startdate.Value))
+            DateTime from, to;
+            if (!DateTime.TryParse(this.txt_startdate.Value, out from))
             {
                 str = str + " ";
             }
             else
             {
-                str = str + " and  begintime>='" + DateTime.Parse(this.txt_startdate.Value).ToString("yyyy-MM-dd HH:mm:ss") + "'";
+                str = str + " and  begintime>='" + from.ToString("yyyy-MM-dd HH:mm:ss") + "'";
             }
-            if (string.IsNullOrEmpty(this.txt_enddate.Value))
+            if (!DateTime.TryParse(this.txt_enddate.Value, out to))
             {
                 str = str + " ";
             }
             else
             {
-                str = str + " and  endtime< '" + DateTime.Parse(this.txt_enddate.Value).AddDays(1.0).ToString("yyyy-MM-dd HH:mm:ss") + "'";
+                str = str + " and  endtime< '" + to.AddDays(1.0).ToString("yyyy-MM-dd HH:mm:ss") + "'";
             }
             str = str + " order by id desc ";
             DataSet set = DBHelper.Instance.ExeDataSet(str);

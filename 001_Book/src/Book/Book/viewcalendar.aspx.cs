@@ -52,15 +52,18 @@ namespace Book.Book
                 dv.RowFilter = " id='" + ddl_meetingroom.SelectedItem.Value + "'";
                 rooms = dv.ToTable();
             }
+            DateTime start;
+            if (!DateTime.TryParse(this.txt_startdate.Value, out start))
+                start = DateTime.Today;
             foreach (DataRow dr in rooms.Rows)
             {
                 DayPilotCalendar dpc = new DayPilotCalendar();
                 Label title = new Label();
                 title.Text = " <div class=titles> 会议室 <b>" + dr["catname"] + "</b> 使用情况</div>";
                 content.Controls.Add(title);
-                DataTable dt = MOService.GetOutlookCalendar(int.Parse(dr["id"].ToString()), DateTime.Parse(this.txt_startdate.Value).AddDays(-1), "room");
+                DataTable dt = MOService.GetOutlookCalendar(int.Parse(dr["id"].ToString()), start.AddDays(-1), "room");
                 dpc.DataSource = dt;
-                dpc.StartDate = DateTime.Parse(this.txt_startdate.Value); dpc.DataStartField = "begintime"; dpc.DataEndField = "endtime"; dpc.DataTextField = "title"; dpc.DataValueField = "id"; dpc.Width = new Unit(759); dpc.CssClassPrefix =
+                dpc.StartDate = start; dpc.DataStartField = "begintime"; dpc.DataEndField = "endtime"; dpc.DataTextField = "title"; dpc.DataValueField = "id"; dpc.Width = new Unit(759); dpc.CssClassPrefix =
                  "daypilot_"; dpc.BusinessBeginsHour = 7; dpc.BusinessEndsHour = 20; dpc.HeightSpec = HeightSpecEnum.BusinessHoursNoScroll; dpc.BackColor =
                     Color.White; dpc.NonBusinessBackColor = ColorTranslator.FromHtml("#FFFFCE"); dpc.EventBackColor = ColorTranslator.FromHtml("#638EDE"); dpc.EventBorderColor =
                     ColorTranslator.FromHtml("#2951A5"); dpc.HourNameBackColor = ColorTranslator.FromHtml("#F3F3F9"); dpc.HourFontColor = ColorTranslator.FromHtml("#42658C");
