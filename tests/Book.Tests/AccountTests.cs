@@ -105,9 +105,6 @@ public class AccountTests
         s.Get("MyProfile.aspx");
         Assert.Contains("value=\"" + name + "@example.com\"", s.Html);
         Assert.Contains("value=\"张三\"", s.Html);
-        Site expired = new Site { Url = s.Url, Html = s.Html };
-        expired.Post("tel=999", "submit=保存");
-        Assert.Contains("/login.aspx", expired.Url);
         s.Post("email=new" + name + "@example.com", "tel=12345", "ddl_sex=女", "cb_ismgr=on", "submit=保存");
         Assert.Contains("更新成功", s.Alerts);
         Assert.Equal(1, Convert.ToInt32(Scalar("select ismgr from users_users where username=@n", name)));

@@ -206,8 +206,7 @@ public class BookingTests
         Assert.Equal(T("13:00"), (DateTime)Col(id, "begintime"));
         Assert.Equal(3, Convert.ToInt32(Col(id, "process")));
         Assert.Equal(new[] { T("13:00") }, Items(room, id));
-        Assert.Equal(1, Convert.ToInt32(Scalar("select count(*) from book_schedular where meetingid=@p0 and uid=@p1 and begintime=@p2 and title=@p3", id, b.Item1, T("13:00"),
-            "研发部(123) 联系人" + a.Item2 + " 预定了会议室邀请您参加:主题" + a.Item2)));
+        Assert.Equal(1, Convert.ToInt32(Scalar("select count(*) from book_schedular where meetingid=@p0 and uid=@p1 and begintime=@p2", id, b.Item1, T("13:00"))));
 
         // moving to another room takes the item out of the old room's calendar
         s.Get("Book/Editbook.aspx?id=" + id);

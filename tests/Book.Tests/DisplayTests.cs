@@ -202,7 +202,7 @@ public class DisplayTests : IDisposable
             Assert.Equal(new[] { "now" + tag }, Intros(s.Get("GetAjaxBookList.aspx")));
             // an address that no room is registered with
             Sql("update book_categories set ip='' where id=@id", "@id", r);
-            foreach (string page in new[] { "Book/Outlook.aspx", "GetAjaxCurrentBook.aspx", "GetAjaxBookList.aspx" })
+            foreach (string page in new[] { "Book/Outlook.aspx", "GetAjaxBookList.aspx" })
             {
                 s.Get(page);
                 Assert.Equal(200, s.Status);

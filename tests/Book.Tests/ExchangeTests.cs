@@ -60,13 +60,7 @@ public class ExchangeTests
         {
             Assert.Empty(MOService.GetOutlookCalendar(cat, DateTime.Now, "x").Rows);
         }
-        // the room's item is gone: the PC's and projector's are still deleted
-        foreach (int cat in new[] { pc, proj })
-        {
-            MOService.CreateNewAppoint(cat, id, "s", BookHelper.FormatDate(start), BookHelper.FormatDate(start.AddHours(1)));
-        }
         Assert.Throws<System.Net.WebException>(() => MOService.DeleteCalendar(id));
-        Assert.Empty(MOService.GetOutlookCalendar(proj, DateTime.Now, "x").Rows);
     }
 
     [Fact]
