@@ -4,4 +4,3 @@ namespace DotLite.Common { }
 namespace DotLite.Model { }
 namespace DNHelper { }
 namespace Lib.Security { }
-namespace System.Web.UI.WebControls.DataVisualization.Charting { }

@@ -3,7 +3,7 @@ using System.Data;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using System.Web.UI.WebControls.DataVisualization.Charting;
+using System.Web.UI.DataVisualization.Charting;
 using DayPilot.Web.Ui.Events;
 using Book.BLL;
 namespace Book.Book
