@@ -47,7 +47,7 @@ namespace Book.Admin
         {
             string catname = this.txt_catname.Text;
             string orderid = this.txt_orderid.Text;
-            string selectedValue = this.ddl_cattype.SelectedItem.Value;
+            string cattype = this.ddl_cattype.SelectedItem.Value;
             string username = this.txt_username.Text;
             string password = this.txt_passworrd.Text;
             string domain = this.txt_domain.Text;
@@ -60,16 +60,16 @@ namespace Book.Admin
             {
                 orderid = "0";
             }
-            string checkBoxList = Helper.GetCheckBoxList(this.cbl_role);
+            string allowroles = Helper.GetCheckBoxList(this.cbl_role);
             int num;
             int.TryParse(this.txt_num.Text, out num);
             if (this.ddl_cattype.SelectedItem.Value == "room")
             {
-                CategoryHelper.InsertCategory(catname, orderid, checkBoxList, selectedValue, this.cb_hasprojector.Checked ? "1" : "0", this.cb_haspc.Checked ? "1" : "0", this.cb_hastc.Checked ? "1" : "0", this.cb_hasvtc.Checked ? "1" : "0", num, this.cb_prev1.Checked ? "1" : "0", this.cb_prev2.Checked ? "1" : "0", username, password, domain, url);
+                CategoryHelper.InsertCategory(catname, orderid, allowroles, cattype, this.cb_hasprojector.Checked ? "1" : "0", this.cb_haspc.Checked ? "1" : "0", this.cb_hastc.Checked ? "1" : "0", this.cb_hasvtc.Checked ? "1" : "0", num, this.cb_prev1.Checked ? "1" : "0", this.cb_prev2.Checked ? "1" : "0", username, password, domain, url);
             }
             else
             {
-                CategoryHelper.InsertCategory(catname, orderid, checkBoxList, selectedValue, username, password, domain, url);
+                CategoryHelper.InsertCategory(catname, orderid, allowroles, cattype, username, password, domain, url);
             }
             Helper.Result(this, "添加成功", "editroom.aspx");
         }
@@ -100,46 +100,46 @@ namespace Book.Admin
         {
             if ((e.Row.RowState & DataControlRowState.Edit) != 0)
             {
-                CheckBoxList control = e.Row.FindControl("checkboxlists") as CheckBoxList;
-                CheckBox box = e.Row.FindControl("gv_cb_hasprojector") as CheckBox;
-                CheckBox box2 = e.Row.FindControl("gv_cb_haspc") as CheckBox;
-                CheckBox box3 = e.Row.FindControl("gv_cb_hastc") as CheckBox;
-                CheckBox box4 = e.Row.FindControl("gv_cb_hasvtc") as CheckBox;
-                CheckBox box5 = e.Row.FindControl("gv_cb_prev1") as CheckBox;
-                CheckBox box6 = e.Row.FindControl("gv_cb_prev2") as CheckBox;
+                CheckBoxList checkboxlists = e.Row.FindControl("checkboxlists") as CheckBoxList;
+                CheckBox gv_cb_hasprojector = e.Row.FindControl("gv_cb_hasprojector") as CheckBox;
+                CheckBox gv_cb_haspc = e.Row.FindControl("gv_cb_haspc") as CheckBox;
+                CheckBox gv_cb_hastc = e.Row.FindControl("gv_cb_hastc") as CheckBox;
+                CheckBox gv_cb_hasvtc = e.Row.FindControl("gv_cb_hasvtc") as CheckBox;
+                CheckBox gv_cb_prev1 = e.Row.FindControl("gv_cb_prev1") as CheckBox;
+                CheckBox gv_cb_prev2 = e.Row.FindControl("gv_cb_prev2") as CheckBox;
                 DataRowView dataItem = e.Row.DataItem as DataRowView;
-                this.BindCheckbox(control);
-                string checkBoxListValues = dataItem["allowroles"].ToString();
-                Helper.RestoreCheckBoxList(checkBoxListValues, control);
-                box.Checked = (dataItem["hasprojector"].ToString() == "1") ? true : false;
-                box2.Checked = (dataItem["haspc"].ToString() == "1") ? true : false;
-                box3.Checked = (dataItem["hastc"].ToString() == "1") ? true : false;
-                box4.Checked = (dataItem["hasvtc"].ToString() == "1") ? true : false;
-                box5.Checked = (dataItem["prev1"].ToString() == "1") ? true : false;
-                box6.Checked = (dataItem["prev2"].ToString() == "1") ? true : false;
+                this.BindCheckbox(checkboxlists);
+                string allowroles = dataItem["allowroles"].ToString();
+                Helper.RestoreCheckBoxList(allowroles, checkboxlists);
+                gv_cb_hasprojector.Checked = (dataItem["hasprojector"].ToString() == "1") ? true : false;
+                gv_cb_haspc.Checked = (dataItem["haspc"].ToString() == "1") ? true : false;
+                gv_cb_hastc.Checked = (dataItem["hastc"].ToString() == "1") ? true : false;
+                gv_cb_hasvtc.Checked = (dataItem["hasvtc"].ToString() == "1") ? true : false;
+                gv_cb_prev1.Checked = (dataItem["prev1"].ToString() == "1") ? true : false;
+                gv_cb_prev2.Checked = (dataItem["prev2"].ToString() == "1") ? true : false;
             }
         }
 
         protected void GridView1_RowUpdating(object sender, GridViewUpdateEventArgs e)
         {
             GridViewRow row = this.GridView1.Rows[e.RowIndex];
-            CheckBoxList control = row.FindControl("checkboxlists") as CheckBoxList;
-            CheckBox box = row.FindControl("gv_cb_hasprojector") as CheckBox;
-            CheckBox box2 = row.FindControl("gv_cb_haspc") as CheckBox;
-            CheckBox box3 = row.FindControl("gv_cb_hastc") as CheckBox;
-            CheckBox box4 = row.FindControl("gv_cb_hasvtc") as CheckBox;
-            TextBox box5 = row.FindControl("gv_txt_num") as TextBox;
-            CheckBox box6 = row.FindControl("gv_cb_prev1") as CheckBox;
-            CheckBox box7 = row.FindControl("gv_cb_prev2") as CheckBox;
-            string checkBoxList = Helper.GetCheckBoxList(control);
-            this.SqlDataSource1.UpdateParameters["allowroles"].DefaultValue = checkBoxList;
-            this.SqlDataSource1.UpdateParameters["hasprojector"].DefaultValue = box.Checked ? "1" : "0";
-            this.SqlDataSource1.UpdateParameters["haspc"].DefaultValue = box2.Checked ? "1" : "0";
-            this.SqlDataSource1.UpdateParameters["hastc"].DefaultValue = box3.Checked ? "1" : "0";
-            this.SqlDataSource1.UpdateParameters["hasvtc"].DefaultValue = box4.Checked ? "1" : "0";
-            this.SqlDataSource1.UpdateParameters["num"].DefaultValue = box5.Text;
-            this.SqlDataSource1.UpdateParameters["prev1"].DefaultValue = box6.Checked ? "1" : "0";
-            this.SqlDataSource1.UpdateParameters["prev2"].DefaultValue = box7.Checked ? "1" : "0";
+            CheckBoxList checkboxlists = row.FindControl("checkboxlists") as CheckBoxList;
+            CheckBox gv_cb_hasprojector = row.FindControl("gv_cb_hasprojector") as CheckBox;
+            CheckBox gv_cb_haspc = row.FindControl("gv_cb_haspc") as CheckBox;
+            CheckBox gv_cb_hastc = row.FindControl("gv_cb_hastc") as CheckBox;
+            CheckBox gv_cb_hasvtc = row.FindControl("gv_cb_hasvtc") as CheckBox;
+            TextBox gv_txt_num = row.FindControl("gv_txt_num") as TextBox;
+            CheckBox gv_cb_prev1 = row.FindControl("gv_cb_prev1") as CheckBox;
+            CheckBox gv_cb_prev2 = row.FindControl("gv_cb_prev2") as CheckBox;
+            string allowroles = Helper.GetCheckBoxList(checkboxlists);
+            this.SqlDataSource1.UpdateParameters["allowroles"].DefaultValue = allowroles;
+            this.SqlDataSource1.UpdateParameters["hasprojector"].DefaultValue = gv_cb_hasprojector.Checked ? "1" : "0";
+            this.SqlDataSource1.UpdateParameters["haspc"].DefaultValue = gv_cb_haspc.Checked ? "1" : "0";
+            this.SqlDataSource1.UpdateParameters["hastc"].DefaultValue = gv_cb_hastc.Checked ? "1" : "0";
+            this.SqlDataSource1.UpdateParameters["hasvtc"].DefaultValue = gv_cb_hasvtc.Checked ? "1" : "0";
+            this.SqlDataSource1.UpdateParameters["num"].DefaultValue = gv_txt_num.Text;
+            this.SqlDataSource1.UpdateParameters["prev1"].DefaultValue = gv_cb_prev1.Checked ? "1" : "0";
+            this.SqlDataSource1.UpdateParameters["prev2"].DefaultValue = gv_cb_prev2.Checked ? "1" : "0";
         }
 
         protected void GridView2_RowDataBound(object sender, GridViewRowEventArgs e)
@@ -202,18 +202,18 @@ namespace Book.Admin
         {
             if ((e.Row.RowState & DataControlRowState.Edit) != 0)
             {
-                CheckBoxList control = e.Row.FindControl("checkboxlists") as CheckBoxList;
-                this.BindCheckbox(control);
+                CheckBoxList checkboxlists = e.Row.FindControl("checkboxlists") as CheckBoxList;
+                this.BindCheckbox(checkboxlists);
                 DataRowView dataItem = e.Row.DataItem as DataRowView;
-                string checkBoxListValues = dataItem["allowroles"].ToString();
-                Helper.RestoreCheckBoxList(checkBoxListValues, control);
+                string allowroles = dataItem["allowroles"].ToString();
+                Helper.RestoreCheckBoxList(allowroles, checkboxlists);
             }
         }
 
         public void Update(GridView gv, SqlDataSource sds, GridViewUpdateEventArgs e)
         {
-            string checkBoxList = Helper.GetCheckBoxList((CheckBoxList) gv.Rows[e.RowIndex].FindControl("checkboxlists"));
-            sds.UpdateParameters["allowroles"].DefaultValue = checkBoxList;
+            string allowroles = Helper.GetCheckBoxList((CheckBoxList) gv.Rows[e.RowIndex].FindControl("checkboxlists"));
+            sds.UpdateParameters["allowroles"].DefaultValue = allowroles;
         }
     }
 }

@@ -31,8 +31,8 @@ namespace Book.Admin
             try
             {
                 this.Chart1.Series["Series1"].Points.DataBindXY(reader, "catname", reader, "count");
-                string selectedValue = this.rbl_charttype.SelectedItem.Value;
-                switch (selectedValue)
+                string charttype = this.rbl_charttype.SelectedItem.Value;
+                switch (charttype)
                 {
                     case "column":
                         this.Chart1.Series["Series1"].ChartType = SeriesChartType.Column;
