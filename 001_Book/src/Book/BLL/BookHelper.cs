@@ -94,7 +94,6 @@ namespace Book.BLL
             get
             {
              
-                bool isopemwelecome = false;
                 if (System.Web.Configuration.WebConfigurationManager.AppSettings["isusewelcomeword"] == null)
                 {
                     return false;
@@ -168,8 +167,7 @@ namespace Book.BLL
         {
             DataTable dt = Helper.ReadConfigXml("~/app_data/RoomProperty.xml");
             string haspro = (Helper.ReadConfigValue(dt, "hasproject")).ToString();
-            // status holds the label for haspc.
-            string status = (Helper.ReadConfigValue(dt, "haspc")).ToString();
+            string haspc = (Helper.ReadConfigValue(dt, "haspc")).ToString();
             string hastc = (Helper.ReadConfigValue(dt, "hastc")).ToString();
             string hasvtc = (Helper.ReadConfigValue(dt, "hasvtc")).ToString();
             string num = (Helper.ReadConfigValue(dt, "num")).ToString();
@@ -194,7 +192,7 @@ namespace Book.BLL
                     }
                     if (dr["haspc"].ToString() == "1")
                     {
-                        asset = asset + status + ",";
+                        asset = asset + haspc + ",";
                     }
                     if (dr["hastc"].ToString() == "1")
                     {

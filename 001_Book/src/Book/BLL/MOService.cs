@@ -135,7 +135,7 @@ namespace Book.BLL
 
             // title joins the contact department, contact name, phone, head count, intro and
             // special requirement into one display string.
-            string strsql=""; strsql = " select book_booklist.id, book_booklist.begintime, book_booklist.endtime, \r\n "
+            string strsql = " select book_booklist.id, book_booklist.begintime, book_booklist.endtime, \r\n "
                 + "                      '联系部门 ' + book_booklist.contactdept + ' 联系人 ' + book_booklist.contactname + '(' + book_booklist.contacttel + '): 共' + book_booklist.numbers + '人 '\r\n"
                 + "                       + book_booklist.intro + ' ' + book_booklist.specialrequire AS title ";
 
@@ -543,7 +543,7 @@ namespace Book.BLL
                 requestStream.Write(mybyte, 0, mybyte.Length);
                 requestStream.Close();
 
-                wResp = (HttpWebResponse)myReq.GetResponse();
+                wResp = myReq.GetResponse();
 
                 wResp.Close();
 
@@ -595,7 +595,7 @@ namespace Book.BLL
             myReq.Method = "DELETE";
             // A non-success status, such as 404 for an item that is already gone, makes
             // GetResponse throw WebException. The exception reaches the caller.
-            WebResponse wResp = (HttpWebResponse)myReq.GetResponse();
+            WebResponse wResp = myReq.GetResponse();
             wResp.Close();
         }
         /// <summary>
