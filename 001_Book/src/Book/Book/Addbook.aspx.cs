@@ -192,7 +192,7 @@ namespace Book.Book
 
         protected void Button1_Click(object sender, EventArgs ee)
         {
-            string text = "";
+            string roomname = "";
             string roomid = "0";
             string cValue1 = "";
             string cValue2 = "";
@@ -237,7 +237,7 @@ namespace Book.Book
 
 
             roomid = rbl_room.SelectedItem.Value;
-            text = rbl_room.SelectedItem.Text;
+            roomname = rbl_room.SelectedItem.Text;
             if (!MOService.ValidDateIsOk(starttime, endtime, dt_calendar)) //在未开始时间之前的两天内的事件冲突
             {
                 Helper.Result(this.Page, "会议室冲突"); return;
@@ -274,11 +274,10 @@ namespace Book.Book
             cValue1 = Helper.GetCheckBoxList(cb_other1);
             cValue2 = Helper.GetCheckBoxList(cb_other2);
 
-            object st_result = Booklisthelper.InsertBooklist(UserHelper.GetUserName, System.DateTime.Parse(txt_startdate.Text).ToString("yyyy-MM-dd"), s_start, s_end, txt_contactname.Text, txt_contactdept.Text, txt_contacttel.Text, txt_contactemail.Text, txt_numbers.Text, txt_intro.Text, text, roomid, laptype, laptypeid, projtype, projtypeid, cValue1, cValue2, CC.Text, txt_specialrequire.Text, BookProcess.Normal, UserHelper.GetUserId,txt_welcomemessage.Text,ddl_fontsize.SelectedItem.Value,ddl_fontfamily.SelectedItem.Value,ddl_fontcolor.SelectedItem.Value,txt_logo.Text);
-            object re = st_result;
-            if (re != null && re != DBNull.Value)
+            object st_result = Booklisthelper.InsertBooklist(UserHelper.GetUserName, System.DateTime.Parse(txt_startdate.Text).ToString("yyyy-MM-dd"), s_start, s_end, txt_contactname.Text, txt_contactdept.Text, txt_contacttel.Text, txt_contactemail.Text, txt_numbers.Text, txt_intro.Text, roomname, roomid, laptype, laptypeid, projtype, projtypeid, cValue1, cValue2, CC.Text, txt_specialrequire.Text, BookProcess.Normal, UserHelper.GetUserId,txt_welcomemessage.Text,ddl_fontsize.SelectedItem.Value,ddl_fontfamily.SelectedItem.Value,ddl_fontcolor.SelectedItem.Value,txt_logo.Text);
+            if (st_result != null && st_result != DBNull.Value)
             {
-                appoint_id = int.Parse(re.ToString());
+                appoint_id = int.Parse(st_result.ToString());
             }
             else
             {
@@ -349,7 +348,7 @@ namespace Book.Book
             emailtext = emailtext.Replace("$txt_contactemail$", txt_contactemail.Text);
             emailtext = emailtext.Replace("$txt_numbers$", txt_numbers.Text);
             emailtext = emailtext.Replace("$txt_intro$", txt_intro.Text);
-            emailtext = emailtext.Replace("$rbl_room$", text);
+            emailtext = emailtext.Replace("$rbl_room$", roomname);
             emailtext = emailtext.Replace("$rbl_pc$", laptype);
             emailtext = emailtext.Replace("$rbl_proj$", projtype);
             emailtext = emailtext.Replace("$cb_other1$", cValue1);

@@ -61,14 +61,14 @@ select * from book_categories where id=" + id + "";
             //add assets name
             DataTable dt = Helper.ReadConfigXml("~/app_data/RoomProperty.xml");
             string haspro = "";
-            string status = "";
+            string haspc = "";
             string hastc = "";
             string hasvtc = "";
             string num = "";
             string prev1 = "";
             string prev2 = "";
             haspro = (Helper.ReadConfigValue(dt, "hasproject")).ToString();
-            status = (Helper.ReadConfigValue(dt, "haspc")).ToString();
+            haspc = (Helper.ReadConfigValue(dt, "haspc")).ToString();
             hastc = (Helper.ReadConfigValue(dt, "hastc")).ToString();
             hasvtc = (Helper.ReadConfigValue(dt, "hasvtc")).ToString();
             num = (Helper.ReadConfigValue(dt, "num")).ToString();
@@ -86,7 +86,7 @@ select * from book_categories where id=" + id + "";
             }
             if (dr["haspc"].ToString() == "1")
             {
-                asset = asset + status + ",";
+                asset = asset + haspc + ",";
             }
             if (dr["hastc"].ToString() == "1")
             {

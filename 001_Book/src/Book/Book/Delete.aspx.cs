@@ -82,7 +82,7 @@ namespace Book.Book
             }
             string name = "";
             string needaudit = "2";
-            string _mailaddr = Request.QueryString["id"];
+            string bookid = Request.QueryString["id"];
 
             BookProcess enProcessType;
             if (UserHelper.GetUserId == int.Parse(this.ViewState["userid"].ToString()))
@@ -98,7 +98,7 @@ namespace Book.Book
             try
             {
                 BLL.Booklisthelper.DeleteBooklist(id, enProcessType);
-                MOService.DeleteCalendar(int.Parse(_mailaddr));
+                MOService.DeleteCalendar(int.Parse(bookid));
 
             }
             catch

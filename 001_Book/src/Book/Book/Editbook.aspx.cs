@@ -417,13 +417,13 @@ namespace Book.Book
                                     cmd.CommandText = "select top 1 uid from users_users  where email=@email";
                                     cmd.Parameters.Clear();
                                     cmd.Parameters.AddWithValue("@email", s);
-                                    object obj = cmd.ExecuteScalar();
-                                    if (obj != null)
+                                    object uid = cmd.ExecuteScalar();
+                                    if (uid != null)
                                     {
                                         cmd.CommandText = "   insert into book_schedular (begintime,endtime,uid,title,meetingid) values(@begintime , @endtime , @uid ,@title , @meetingid )";
                                         cmd.Parameters.AddWithValue("@begintime", startdate);
                                         cmd.Parameters.AddWithValue("@endtime", enddate);
-                                        cmd.Parameters.AddWithValue("@uid", obj);
+                                        cmd.Parameters.AddWithValue("@uid", uid);
                                         cmd.Parameters.AddWithValue("@title", txt_contactdept.Text + "(" + txt_contacttel.Text + ") " + txt_contactname.Text + " 预定了会议室邀请您参加:" + txt_intro.Text);
                                         cmd.Parameters.AddWithValue("@meetingid", id);
                                         cmd.ExecuteNonQuery();

@@ -175,12 +175,12 @@ namespace Book.Book
                 // begins at or after the end, so back-to-back bookings do not clash.
                 sqlm += @" select count(*) from book_booklist where roomid=" + dr["id"].ToString() + "    and  (NOT (([endtime] <= '" + startDate + "') OR ([begintime] >= '" + endDate + "')))";
             }
-            DataSet set = new DataSet();
+            DataSet dscount = new DataSet();
             // With no matching rooms there is no batch to run and the empty DataSet is never
             // indexed.
             if (sqlm != "")
             {
-                set = DBHelper.Instance.ExeDataSet(sqlm);
+                dscount = DBHelper.Instance.ExeDataSet(sqlm);
             }
             ArrayList list = new ArrayList();
             // Relies on the batch returning exactly one table per room in the same order as
@@ -190,30 +190,30 @@ namespace Book.Book
                 DataRow dr = dsroom.Tables[0].Rows[n];
                 // The label starts with a space and lists each feature the room has followed by a
                 // comma, then the capacity, e.g. " Projector,PC,Seats 10".
-                string str = " ";
+                string asset = " ";
                 if (dr["hasprojector"].ToString() == "1")
                 {
-                    str = (str + (projectorhead + ","));
+                    asset = (asset + (projectorhead + ","));
                 }
                 if (dr["haspc"].ToString() == "1")
                 {
-                    str = (str + (pchead + ","));
+                    asset = (asset + (pchead + ","));
                 }
                 if (dr["hastc"].ToString() == "1")
                 {
-                    str = (str + (tchead + ","));
+                    asset = (asset + (tchead + ","));
                 }
                 if (dr["hasvtc"].ToString() == "1")
                 {
-                    str = (str + (vtchead + ","));
+                    asset = (asset + (vtchead + ","));
                 }
-                str = (str + (numhead + dr["num"]));
+                asset = (asset + (numhead + dr["num"]));
                 RoomInfo info = new RoomInfo();
                 info.roomid = dr["id"].ToString();
-                info.roomname = dr["catname"].ToString() + str;
+                info.roomname = dr["catname"].ToString() + asset;
                 // The first cell of table n holds the number of bookings that overlap the slot for
                 // this room.
-                info.count = int.Parse(set.Tables[n].Rows[0][0].ToString());
+                info.count = int.Parse(dscount.Tables[n].Rows[0][0].ToString());
                 list.Add(info);
             }
             if (list.Count > 0)
@@ -245,14 +245,14 @@ namespace Book.Book
             }
             else
             {
-                string str = "";
+                string url = "";
                 string st_date = txt_startdate.Text;
                 string st_from = ddl_starttime.SelectedItem.Value;
                 string st_to = ddl_endtime.SelectedItem.Value;
                 // The link carries the same date and times used for the search, so addbook.aspx
                 // opens with the slot already filled in.
-                str = "addbook.aspx?date=" + Server.UrlEncode(st_date) + "&from=" + Server.UrlEncode(st_from) + "&to=" + Server.UrlEncode(st_to) + "&roomid=" + _roomid1;
-                return "<font color=green>空闲中Free " + " <a href=" + str + ">快速预定</a>";
+                url = "addbook.aspx?date=" + Server.UrlEncode(st_date) + "&from=" + Server.UrlEncode(st_from) + "&to=" + Server.UrlEncode(st_to) + "&roomid=" + _roomid1;
+                return "<font color=green>空闲中Free " + " <a href=" + url + ">快速预定</a>";
             }
         }
     }

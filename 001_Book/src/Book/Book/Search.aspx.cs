@@ -38,53 +38,53 @@ namespace Book.Book
                     places = places.Substring(0, places.Length - 1);
                 }
             }
-            string str = "SELECT * FROM book_booklist where 1=1    ";
+            string sql = "SELECT * FROM book_booklist where 1=1    ";
             if (string.IsNullOrEmpty(id))
             {
-                str = str + " ";
+                sql = sql + " ";
             }
             else
             {
                 int n;
                 int.TryParse(id, out n);
-                str = str + " and id=" + n;
+                sql = sql + " and id=" + n;
             }
             if (string.IsNullOrEmpty(user))
             {
-                str = str + " ";
+                sql = sql + " ";
             }
             else
             {
-                str = str + " and username like '%" + user.Replace("'", "''") + "%'";
+                sql = sql + " and username like '%" + user.Replace("'", "''") + "%'";
             }
             if (string.IsNullOrEmpty(places))
             {
-                str = str + " ";
+                sql = sql + " ";
             }
             else
             {
-                str = str + " and roomid in (" + places + ") ";
+                sql = sql + " and roomid in (" + places + ") ";
             }
             DateTime from, to;
             if (!DateTime.TryParse(this.txt_startdate.Value, out from))
             {
-                str = str + " ";
+                sql = sql + " ";
             }
             else
             {
-                str = str + " and  begintime>='" + from.ToString("yyyy-MM-dd HH:mm:ss") + "'";
+                sql = sql + " and  begintime>='" + from.ToString("yyyy-MM-dd HH:mm:ss") + "'";
             }
             if (!DateTime.TryParse(this.txt_enddate.Value, out to))
             {
-                str = str + " ";
+                sql = sql + " ";
             }
             else
             {
-                str = str + " and  endtime< '" + to.AddDays(1.0).ToString("yyyy-MM-dd HH:mm:ss") + "'";
+                sql = sql + " and  endtime< '" + to.AddDays(1.0).ToString("yyyy-MM-dd HH:mm:ss") + "'";
             }
-            str = str + " order by id desc ";
-            DataSet set = DBHelper.Instance.ExeDataSet(str);
-            this.ListView1.DataSource = set;
+            sql = sql + " order by id desc ";
+            DataSet ds = DBHelper.Instance.ExeDataSet(sql);
+            this.ListView1.DataSource = ds;
             this.ListView1.DataBind();
         }
 
@@ -97,9 +97,9 @@ namespace Book.Book
             if (e.Item.ItemType == ListViewItemType.DataItem)
             {
                 DataRowView dataItem = (DataRowView) ((ListViewDataItem) e.Item).DataItem;
-                Label label = e.Item.FindControl("lbl_process") as Label;
-                string text1 = dataItem.Row["process"].ToString();
-                label.Text = BookHelper.FormatEnum(EnumHelper.GetEnumbyNumber<BookProcess>(text1).ToString());
+                Label lbl_process = e.Item.FindControl("lbl_process") as Label;
+                string process = dataItem.Row["process"].ToString();
+                lbl_process.Text = BookHelper.FormatEnum(EnumHelper.GetEnumbyNumber<BookProcess>(process).ToString());
             }
         }
 
