@@ -38,8 +38,7 @@ namespace Book
                 id = roomid.ToString();
             }
 
-            string strsql = "";
-            strsql = @"
+            string strsql = @"
 
 
 select  convert(char(5),begintime,108) as begintime,

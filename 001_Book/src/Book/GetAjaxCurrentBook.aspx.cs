@@ -32,7 +32,7 @@ namespace Book
             string bookpersons = "";
             string bookrequire = "";
             string bookintro = "";
-            string bookwelcome = "";
+            string currentroomname = "";
             string logo = "";
             // The feature labels shown on the display come from RoomProperty.xml, not from the
             // database.
@@ -60,7 +60,7 @@ namespace Book
                 id = roomid.ToString();
             }
 
-            string strasset = "";
+            string flash = "";
             // The query returns two result sets: table 0 is the current booking read from
             // book_cache, and table 1 is the category row. DateTime.Now is embedded in its
             // current-culture string form. Style 108 in char(10) gives "09:30:00" padded with two
@@ -85,38 +85,38 @@ WHERE          begintime<='" + DateTime.Now + "' and endtime>='" + DateTime.Now 
             DataSet ds = DBHelper.Instance.ExeDataSet(strsql);
             // The string starts with one space, and each enabled feature appends its label and a
             // comma. Labels A and B give " A,B,".
-            string strreturn = " ";
+            string asset = " ";
             if (ds.Tables[1].Rows.Count > 0)
             {
                 DataRow dr1 = ds.Tables[1].Rows[0];
                 // Every "~/" is removed, so "~/swf/a.swf" becomes "../swf/a.swf".
-                strasset = HttpUtility.JavaScriptStringEncode("../" + ds.Tables[1].Rows[0]["flash"].ToString().Replace("~/", ""));
-                bookwelcome = HttpUtility.JavaScriptStringEncode(ds.Tables[1].Rows[0]["catname"].ToString());
+                flash = HttpUtility.JavaScriptStringEncode("../" + ds.Tables[1].Rows[0]["flash"].ToString().Replace("~/", ""));
+                currentroomname = HttpUtility.JavaScriptStringEncode(ds.Tables[1].Rows[0]["catname"].ToString());
                 // A flag counts only when its text is exactly "1".
                 if (dr1["hasprojector"].ToString() == "1")
                 {
-                    strreturn = strreturn + hasproject + ",";
+                    asset = asset + hasproject + ",";
                 }
                 if (dr1["haspc"].ToString() == "1")
                 {
-                    strreturn = strreturn + haspc + ",";
+                    asset = asset + haspc + ",";
                 }
                 if (dr1["hastc"].ToString() == "1")
                 {
-                    strreturn = strreturn + hastc + ",";
+                    asset = asset + hastc + ",";
                 }
                 if (dr1["hasvtc"].ToString() == "1")
                 {
-                    strreturn = strreturn + hasvtc + ",";
+                    asset = asset + hasvtc + ",";
                 }
                 if (dr1["prev1"].ToString() == "1")
                 {
-                    strreturn = strreturn + prev1 + ",";
+                    asset = asset + prev1 + ",";
                 }
                 if (dr1["prev2"].ToString() == "1")
                 {
 
-                    strreturn = strreturn + prev2 + ",";
+                    asset = asset + prev2 + ",";
                 }
 
             }
@@ -152,9 +152,9 @@ WHERE          begintime<='" + DateTime.Now + "' and endtime>='" + DateTime.Now 
                 strjson = strjson + " \"intro\":\"" + bookintro + "\",";
                 strjson = strjson + " \"welcomemessage\":\"" + welcomemessage + "\", ";
                
-                strjson = strjson + " \"asset\":\"" + strreturn + "\", ";
-                strjson = strjson + " \"currentroomname\":\"" + bookwelcome + "\", ";
-                strjson = strjson + " \"flash\":\"" + strasset + "\", ";
+                strjson = strjson + " \"asset\":\"" + asset + "\", ";
+                strjson = strjson + " \"currentroomname\":\"" + currentroomname + "\", ";
+                strjson = strjson + " \"flash\":\"" + flash + "\", ";
                 strjson = strjson + " \"bookid\":\"" + bookid + "\"";
                 strjson = strjson + "}]";
 
@@ -175,11 +175,11 @@ WHERE          begintime<='" + DateTime.Now + "' and endtime>='" + DateTime.Now 
                 strjson = strjson + " \"numbers\":\"" + 0 + " \",";
                 strjson = strjson + " \"specialrequire\":\"" + 0 + "\", ";
                 strjson = strjson + " \"intro\":\"" + 0 + "\",";
-                strjson = strjson + " \"welcomemessage\":\"" + bookwelcome + "\", ";
+                strjson = strjson + " \"welcomemessage\":\"" + currentroomname + "\", ";
                 
-                strjson = strjson + " \"asset\":\"" + strreturn + "\", ";
-                strjson = strjson + " \"currentroomname\":\"" + bookwelcome + "\", ";
-                strjson = strjson + " \"flash\":\"" + strasset + "\", ";
+                strjson = strjson + " \"asset\":\"" + asset + "\", ";
+                strjson = strjson + " \"currentroomname\":\"" + currentroomname + "\", ";
+                strjson = strjson + " \"flash\":\"" + flash + "\", ";
                 strjson = strjson + " \"bookid\":\"" + bookid + "\"";
                 strjson = strjson + "}]";
 

@@ -23,26 +23,26 @@ namespace Book.Book
 
         protected void Button2_Click(object sender, EventArgs e)
         {
-            string str = "";
+            string ids = "";
             for (int i = 0; i < this.GridView1.Rows.Count; i++)
             {
                 if (((CheckBox) this.GridView1.Rows[i].FindControl("CheckBox1")).Checked)
                 {
                     Label label1 = (Label) this.GridView1.Rows[i].FindControl("Label1");
-                    str = str + int.Parse(label1.Text.Trim()) + ",";
+                    ids = ids + int.Parse(label1.Text.Trim()) + ",";
                 }
             }
-            if (str.StartsWith(","))
+            if (ids.StartsWith(","))
             {
-                str = str.Substring(1, str.Length - 1);
+                ids = ids.Substring(1, ids.Length - 1);
             }
-            if (str.EndsWith(","))
+            if (ids.EndsWith(","))
             {
-                str = str.Substring(0, str.Length - 1);
+                ids = ids.Substring(0, ids.Length - 1);
             }
-            if (!(str == ""))
+            if (!(ids == ""))
             {
-                string commandText = " update book_schedular set ispop=0  where id in(" + str + ")";
+                string commandText = " update book_schedular set ispop=0  where id in(" + ids + ")";
                 DBHelper.Instance.ExeNonquery(commandText);
                 Helper.Result(this, "操作成功");
             }

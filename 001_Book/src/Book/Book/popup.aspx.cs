@@ -31,9 +31,9 @@ namespace Book.Book
         {
             this.BhMover1.LeftItems.Clear();
             string strMemberId = "";
-            foreach (ListItem table in BhMover1.RightItems)
+            foreach (ListItem member in BhMover1.RightItems)
             {
-                strMemberId += table.Value + ",";
+                strMemberId += member.Value + ",";
             }
             string docid = "getElementById('" + HttpUtility.JavaScriptStringEncode(Request.QueryString["docid"]) + "')";
             string _js = "<script language=javascript>window.opener.document." + docid + ".value=window.opener.document." +

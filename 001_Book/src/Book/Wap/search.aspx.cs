@@ -26,8 +26,7 @@ namespace Book.Wap
                 int.TryParse(Request["roomid"], out roomidValue);
                 roomid = roomidValue.ToString();
             }
-            string _sql = "";
-            _sql = @" select  convert(char(5),begintime,108) as begintime,
+            string _sql = @" select  convert(char(5),begintime,108) as begintime,
 convert(char(5),endtime,108) as endtime,contactname,contactdept ,intro  from book_booklist  where   datediff(day,begintime,getdate())=0     and process<>'2' and process<>'4'   and roomid=" + roomid + "  order by begintime asc   ";
             DataTable dt = DBHelper.Instance.ExeDataSet(_sql).Tables[0];
             rpt_list.DataSource = dt;

@@ -23,11 +23,11 @@ namespace Zalvatro.Web.UserControls
 
         public void BindGrid()
         {
-            DataSet set = new DataSet();
-            set.ReadXml(this.XmlPath);
-            if (set.Tables.Count > 0)
+            DataSet ds = new DataSet();
+            ds.ReadXml(this.XmlPath);
+            if (ds.Tables.Count > 0)
             {
-                this.gv.DataSource = set;
+                this.gv.DataSource = ds;
                 this.gv.DataBind();
             }
             else
@@ -46,9 +46,9 @@ namespace Zalvatro.Web.UserControls
         protected void gv_RowDeleting(object sender, GridViewDeleteEventArgs e)
         {
             this.BindGrid();
-            DataSet dataSource = (DataSet) this.gv.DataSource;
-            dataSource.Tables[0].Rows[e.RowIndex].Delete();
-            dataSource.WriteXml(this.XmlPath);
+            DataSet ds = (DataSet) this.gv.DataSource;
+            ds.Tables[0].Rows[e.RowIndex].Delete();
+            ds.WriteXml(this.XmlPath);
             this.BindGrid();
         }
 
@@ -61,14 +61,14 @@ namespace Zalvatro.Web.UserControls
         protected void gv_RowUpdating(object sender, GridViewUpdateEventArgs e)
         {
             int dataItemIndex = this.gv.Rows[e.RowIndex].DataItemIndex;
-            string text1 = ((TextBox) this.gv.Rows[e.RowIndex].Cells[2].Controls[0]).Text;
-            string text2 = ((TextBox) this.gv.Rows[e.RowIndex].Cells[3].Controls[0]).Text;
+            string newname = ((TextBox) this.gv.Rows[e.RowIndex].Cells[2].Controls[0]).Text;
+            string newvalue = ((TextBox) this.gv.Rows[e.RowIndex].Cells[3].Controls[0]).Text;
             this.gv.EditIndex = -1;
             this.BindGrid();
-            DataSet dataSource = (DataSet) this.gv.DataSource;
-            dataSource.Tables[0].Rows[dataItemIndex][0] = text1;
-            dataSource.Tables[0].Rows[dataItemIndex][1] = text2;
-            dataSource.WriteXml(this.XmlPath);
+            DataSet ds = (DataSet) this.gv.DataSource;
+            ds.Tables[0].Rows[dataItemIndex][0] = newname;
+            ds.Tables[0].Rows[dataItemIndex][1] = newvalue;
+            ds.WriteXml(this.XmlPath);
             this.BindGrid();
         }
 
@@ -84,10 +84,10 @@ namespace Zalvatro.Web.UserControls
 
         protected void AddRow(object sender, EventArgs e)
         {
-            PItems items1 = new PItems();
-            items1.ReadXml(this.XmlPath);
-            items1.PItem.AddPItemRow(this.name.Text, this.value.Text);
-            items1.WriteXml(this.XmlPath);
+            PItems items = new PItems();
+            items.ReadXml(this.XmlPath);
+            items.PItem.AddPItemRow(this.name.Text, this.value.Text);
+            items.WriteXml(this.XmlPath);
             this.BindGrid();
         }
     }
