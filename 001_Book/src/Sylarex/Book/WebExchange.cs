@@ -114,8 +114,8 @@ namespace Sylarex.Book
 
                 // The content class and message class make the server treat the new resource as an
                 // appointment rather than a plain item.
-                string str = "<?xml version=\"1.0\"?><g:propertyupdate "  + bodyHead + "><g:set><g:prop><g:contentclass>urn:content-classes:appointment</g:contentclass><e:outlookmessageclass>IPM.Appointment</e:outlookmessageclass>" + strBodyDescription + strBodyTime + strBodyTo + "<mapi:finvited dt:dt=\"boolean\">"+( itemInfo.GetBoolInt(itemInfo.IsFinvited))+"</mapi:finvited></g:prop></g:set></g:propertyupdate>";
-				postData = Encode.GetBytes(str);
+                string xmlBody = "<?xml version=\"1.0\"?><g:propertyupdate "  + bodyHead + "><g:set><g:prop><g:contentclass>urn:content-classes:appointment</g:contentclass><e:outlookmessageclass>IPM.Appointment</e:outlookmessageclass>" + strBodyDescription + strBodyTime + strBodyTo + "<mapi:finvited dt:dt=\"boolean\">"+( itemInfo.GetBoolInt(itemInfo.IsFinvited))+"</mapi:finvited></g:prop></g:set></g:propertyupdate>";
+				postData = Encode.GetBytes(xmlBody);
 				objRequest.ContentType = "text/xml";
 				objRequest.ContentLength = postData.Length;
 				// Get the Request's Stream and write  data to strmPost use strmPost.Write(); .
@@ -123,7 +123,7 @@ namespace Sylarex.Book
 				strmPost.Write(postData, 0, postData.Length);
 				strmPost.Close();     // if not use this sentnece will not send the information to web server . 
 
-				objResponse = (HttpWebResponse)objRequest.GetResponse();
+				objResponse = objRequest.GetResponse();
 				strmResponse = objResponse.GetResponseStream();
 				// The body is not read. GetResponse throws a WebException on an error status, so
 				// reaching this line means the request succeeded.
@@ -166,18 +166,18 @@ namespace Sylarex.Book
                 // The username is the only recipient in the to header.
                 string strBodyTo = "<header:to>" + SecurityElement.Escape(AttendeeName) + "</header:to>";
                 string strBodyDescription = "<mail:subject>" + SecurityElement.Escape(subject) + "</mail:subject><mail:htmldescription>【DEMO】" + SecurityElement.Escape(subject) + "</mail:htmldescription>";
-                string str = "<?xml version=\"1.0\"?><g:propertyupdate " + bodyHead + "><g:set><g:prop><g:contentclass>urn:content-classes:appointment</g:contentclass><e:outlookmessageclass>IPM.Appointment</e:outlookmessageclass>" + strBodyDescription + strBodyTime + strBodyTo + "<mapi:finvited dt:dt=\"boolean\">1</mapi:finvited></g:prop></g:set></g:propertyupdate>";
+                string xmlBody = "<?xml version=\"1.0\"?><g:propertyupdate " + bodyHead + "><g:set><g:prop><g:contentclass>urn:content-classes:appointment</g:contentclass><e:outlookmessageclass>IPM.Appointment</e:outlookmessageclass>" + strBodyDescription + strBodyTime + strBodyTo + "<mapi:finvited dt:dt=\"boolean\">1</mapi:finvited></g:prop></g:set></g:propertyupdate>";
               
-                postData = Encode.GetBytes(str);
+                postData = Encode.GetBytes(xmlBody);
                 objRequest.ContentType = "text/xml";
-                // This must be the byte count, not str.Length. "【DEMO】" is 6 characters but 10
+                // This must be the byte count, not xmlBody.Length. "【DEMO】" is 6 characters but 10
                 // bytes in UTF-8, because each bracket takes 3 bytes.
                 objRequest.ContentLength = postData.Length;
                 // Get the Request's Stream and write  data to strmPost use strmPost.Write(); .
                 strmPost = objRequest.GetRequestStream();
                 strmPost.Write(postData, 0, postData.Length);
                 strmPost.Close();     // if not use this sentnece will not send the information to web server . 
-                objResponse = (HttpWebResponse)objRequest.GetResponse();
+                objResponse = objRequest.GetResponse();
                 strmResponse = objResponse.GetResponseStream();
                 objResponse.Close();
                 strmResponse.Close();
@@ -222,7 +222,7 @@ namespace Sylarex.Book
 				strmPost.Write(postData, 0, postData.Length);
 				strmPost.Close();     // if not use this sentnece will not send the information to web server . 
 
-				objResponse = (HttpWebResponse)objRequest.GetResponse();
+				objResponse = objRequest.GetResponse();
 				strmResponse = objResponse.GetResponseStream();
 				result=new XmlDocument();
 				// With no resolver, DTDs and external entities named in the reply are not fetched
@@ -266,7 +266,7 @@ namespace Sylarex.Book
 				strmPost.Write(postData, 0, postData.Length);
 				strmPost.Close();     // if not use this sentnece will not send the information to web server . 
 
-				objResponse = (HttpWebResponse)objRequest.GetResponse();
+				objResponse = objRequest.GetResponse();
 				strmResponse = objResponse.GetResponseStream();
 				result=new XmlDocument();
 				result.XmlResolver = null;
@@ -295,7 +295,7 @@ namespace Sylarex.Book
 
 				objRequest.Credentials = Session.Credentials ;
 				objRequest.Method = "DELETE";
-				objResponse = (HttpWebResponse)objRequest.GetResponse();
+				objResponse = objRequest.GetResponse();
 				objResponse.Close();
 			} 
 			catch(Exception ex) {
@@ -312,7 +312,7 @@ namespace Sylarex.Book
 				objRequest = (HttpWebRequest)WebRequest.Create(Url+"/"+folderName);
 				objRequest.Credentials = Session.Credentials ;
 				objRequest.Method = "MKCOL";
-				objResponse = (HttpWebResponse)objRequest.GetResponse();
+				objResponse = objRequest.GetResponse();
 				objResponse.Close();
 			} 
 			catch(Exception ex) {
