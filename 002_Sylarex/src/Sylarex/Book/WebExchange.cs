@@ -81,8 +81,8 @@ namespace Sylarex.Book {
 		/// </summary>
 		public void CreateCalendarItem(CalendarItemInfo itemInfo) {
 			byte[] bytes = null;
+			Stream reqstream = null;
 			Stream stream = null;
-			Stream stream2 = null;
 			string xmlNamespace = null;
 
 			try {
@@ -132,23 +132,23 @@ namespace Sylarex.Book {
 
 				objRequest.ContentType = "text/xml";
 				objRequest.ContentLength = bytes.Length;
-				stream = objRequest.GetRequestStream();
-				stream.Write(bytes, 0, bytes.Length);
-				stream.Close();
-				objResponse = (HttpWebResponse)objRequest.GetResponse();
+				reqstream = objRequest.GetRequestStream();
+				reqstream.Write(bytes, 0, bytes.Length);
+				reqstream.Close();
+				objResponse = objRequest.GetResponse();
 
 				// The response body is never read; it is closed right after being opened, so the
 				// only outcome the caller sees is success or an exception.
-				stream2 = objResponse.GetResponseStream();
+				stream = objResponse.GetResponseStream();
 				objResponse.Close();
-				stream2.Close();
+				stream.Close();
 			} catch(Exception webEx) {
 				// Every failure, including HTTP errors raised by GetResponse, is rethrown as a
 				// plain Exception whose message carries the inner exception's text.
 				throw new Exception("can't create item " + webEx.ToString());
 			} finally {
+				if (reqstream != null) reqstream.Close();
 				if (stream != null) stream.Close();
-				if (stream2 != null) stream2.Close();
 			}
 		}
 
@@ -157,8 +157,8 @@ namespace Sylarex.Book {
 		{
 			//definition
 			byte[] bytes = null;
+			Stream reqstream = null;
 			Stream stream = null;
-			Stream stream2 = null;
 			try
 			{
 				// Here calendarUri is the full item address and Url is not used, so this overload
@@ -201,14 +201,14 @@ namespace Sylarex.Book {
 
 				objRequest.ContentType = "text/xml";
 				objRequest.ContentLength = bytes.Length;
-				stream = objRequest.GetRequestStream();
-				stream.Write(bytes, 0, bytes.Length);
-				stream.Close();
-				objResponse = (HttpWebResponse) objRequest.GetResponse();
+				reqstream = objRequest.GetRequestStream();
+				reqstream.Write(bytes, 0, bytes.Length);
+				reqstream.Close();
+				objResponse = objRequest.GetResponse();
 
-				stream2 = objResponse.GetResponseStream();
+				stream = objResponse.GetResponseStream();
 				objResponse.Close();
-				stream2.Close();
+				stream.Close();
 			}
 			catch (Exception webEx)
 			{
@@ -216,8 +216,8 @@ namespace Sylarex.Book {
 			}
 			finally
 			{
+				if (reqstream != null) reqstream.Close();
 				if (stream != null) stream.Close();
-				if (stream2 != null) stream2.Close();
 			}
 		}
 
@@ -256,7 +256,7 @@ namespace Sylarex.Book {
 				//获取请求的流，写入
 				reqstream.Write( bytes,0, bytes.Length);
 				reqstream.Close();
-				objResponse = (HttpWebResponse) objRequest.GetResponse();
+				objResponse = objRequest.GetResponse();
 
 				//获取响应的流，然后加载xml返回
 				stream = objResponse.GetResponseStream();
@@ -284,10 +284,9 @@ namespace Sylarex.Book {
 			Stream reqstream = null;
 			Stream stream = null;
 			XmlDocument doc = null;
-            string url = Url;
 			//定义PROPFIND请求
 			try{
-				objRequest = (HttpWebRequest)WebRequest.Create(url);
+				objRequest = (HttpWebRequest)WebRequest.Create(Url);
 				objRequest.Credentials = Session.Credentials;
 				objRequest.Method = "PROPFIND";
 
@@ -298,7 +297,7 @@ namespace Sylarex.Book {
 				reqstream = objRequest.GetRequestStream();
 				reqstream.Write( bytes,0, bytes.Length);
 				reqstream.Close();
-				objResponse = (HttpWebResponse) objRequest.GetResponse();
+				objResponse = objRequest.GetResponse();
 
 				//获取响应，载入并返回xml
 				stream = objResponse.GetResponseStream();
@@ -327,7 +326,7 @@ namespace Sylarex.Book {
 				objRequest.Method = "DELETE";
 				// DELETE sends no body, so no ContentLength or request stream is set before
 				// GetResponse.
-				objResponse = (HttpWebResponse) objRequest.GetResponse();
+				objResponse = objRequest.GetResponse();
 				objResponse.Close();
 			} catch (System.Exception webEx){
 				throw new Exception("Can't delete the item" + webEx.ToString());
@@ -343,7 +342,7 @@ namespace Sylarex.Book {
 				objRequest = (HttpWebRequest)WebRequest.Create(Url + "/" + folderName);
 				objRequest.Credentials = Session.Credentials;
 				objRequest.Method = "MKCOL";
-				objResponse = (HttpWebResponse) objRequest.GetResponse();
+				objResponse = objRequest.GetResponse();
 				objResponse.Close();
 			} catch (System.Exception webEx){
 				throw new Exception("Can't create the foder" + webEx.ToString());
