@@ -89,14 +89,14 @@ namespace ScanBook
             {
                 // The relative file name resolves against the working directory. Append creates
                 // the file if it is missing.
-                FileStream obj = new FileStream("errorlog.txt", FileMode.Append);
-                StreamWriter obj1 = new StreamWriter(obj);
-                obj1.WriteLine("****************************************************************");
-                obj1.WriteLine("日期:" + DateTime.Now);
-                obj1.WriteLine("错误日志：" + msg);
-                obj1.WriteLine("****************************************************************");
+                FileStream fs = new FileStream("errorlog.txt", FileMode.Append);
+                StreamWriter sw = new StreamWriter(fs);
+                sw.WriteLine("****************************************************************");
+                sw.WriteLine("日期:" + DateTime.Now);
+                sw.WriteLine("错误日志：" + msg);
+                sw.WriteLine("****************************************************************");
                 // Closing the writer flushes the buffered lines and closes the stream underneath.
-                obj1.Close();
+                sw.Close();
             }
             catch
             {

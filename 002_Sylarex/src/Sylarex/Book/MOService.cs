@@ -27,8 +27,8 @@ namespace Sylarex.Book
                 ns.AddNamespace("a", "DAV:");
                 ns.AddNamespace("c", "urn:schemas:calendar:");
                 ns.AddNamespace("m", "urn:schemas:httpmail:");
-                SqlParameter[] roomid = { new SqlParameter("@roomid", place["id"]) };
-                DBHelper.Instance.ExeNonquery(" delete from book_cache where roomid=@roomid ", roomid);
+                SqlParameter[] prams = { new SqlParameter("@roomid", place["id"]) };
+                DBHelper.Instance.ExeNonquery(" delete from book_cache where roomid=@roomid ", prams);
                 foreach (XmlNode prop in result.SelectNodes("//a:multistatus/a:response/a:propstat/a:prop", ns))
                 {
                     XmlNode end = prop.SelectSingleNode("c:dtend", ns);
