@@ -34,10 +34,10 @@ namespace Book.Admin
             }
             sql += " group by begintime ";
 
-        SqlDataReader ds =    DBHelper.Instance.ExeDataReader(sql, parameters.ToArray());
+        SqlDataReader reader =    DBHelper.Instance.ExeDataReader(sql, parameters.ToArray());
 
 
-        Chart1.Series["Series1"].Points.DataBindXY(ds, "begintime", ds, "count");
+        Chart1.Series["Series1"].Points.DataBindXY(reader, "begintime", reader, "count");
 
             switch (rbl_charttype.SelectedItem.Value)
             {
@@ -48,7 +48,7 @@ namespace Book.Admin
                     Chart1.Series["Series1"].ChartType = System.Web.UI.DataVisualization.Charting.SeriesChartType.Line;
                     break;
             }
-            ds.Close();
+            reader.Close();
         }
 }
 }
