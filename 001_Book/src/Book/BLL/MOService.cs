@@ -670,14 +670,14 @@ namespace Book.BLL
             if (pcid > 0)
             {
                 //--1=get user name,pwd
-                DataTable dtroom = DBHelper.Instance.ExeDataSet(" select * from book_categories where id=" + pcid).Tables[0];
+                DataTable dtpc = DBHelper.Instance.ExeDataSet(" select * from book_categories where id=" + pcid).Tables[0];
 
-                if (dtroom.Rows.Count > 0)
+                if (dtpc.Rows.Count > 0)
                 {
-                    username = dtroom.Rows[0]["username"].ToString();
-                    password = dtroom.Rows[0]["password"].ToString();
-                    domain = dtroom.Rows[0]["domain"].ToString();
-                    calurl = dtroom.Rows[0]["url"].ToString();
+                    username = dtpc.Rows[0]["username"].ToString();
+                    password = dtpc.Rows[0]["password"].ToString();
+                    domain = dtpc.Rows[0]["domain"].ToString();
+                    calurl = dtpc.Rows[0]["url"].ToString();
 
                     try { DeleteCalendar(calurl, bid, username, password, domain); }
                     catch (Exception ex) { error = error ?? ex; }
@@ -687,14 +687,14 @@ namespace Book.BLL
             if (projectorid > 0)
             {
                 //--1=get user name,pwd
-                DataTable dtroom = DBHelper.Instance.ExeDataSet(" select * from book_categories where id=" + projectorid).Tables[0];
+                DataTable dtprojector = DBHelper.Instance.ExeDataSet(" select * from book_categories where id=" + projectorid).Tables[0];
 
-                if (dtroom.Rows.Count > 0)
+                if (dtprojector.Rows.Count > 0)
                 {
-                    username = dtroom.Rows[0]["username"].ToString();
-                    password = dtroom.Rows[0]["password"].ToString();
-                    domain = dtroom.Rows[0]["domain"].ToString();
-                    calurl = dtroom.Rows[0]["url"].ToString();
+                    username = dtprojector.Rows[0]["username"].ToString();
+                    password = dtprojector.Rows[0]["password"].ToString();
+                    domain = dtprojector.Rows[0]["domain"].ToString();
+                    calurl = dtprojector.Rows[0]["url"].ToString();
 
                     try { DeleteCalendar(calurl, bid, username, password, domain); }
                     catch (Exception ex) { error = error ?? ex; }
